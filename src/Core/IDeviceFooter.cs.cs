@@ -1,0 +1,6 @@
+namespace BelriZa.Core {
+    public interface IDeviceFooter
+    {
+        void Dispose();
+    }
+}
