@@ -1,4 +1,3 @@
-using BelriZa.Controls.Model;
 using BelriZa.Core.Model;
 using BelriZa.Core.Model.Devices.Base;
 using System.Collections.Generic;

@@ -1,7 +1,5 @@
 using BelriZa.Core.Model.Devices;
 using System.Collections.Generic;
-using MightyLittleBrush.Forms;
-using static BelriZa.Core.Log.LogMonitor;
 
 namespace BelriZa.Core {
     public interface IPage

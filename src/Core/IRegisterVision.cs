@@ -2,7 +2,6 @@ using BelriZa.Core.Model;
 using BelriZa.Core.Model.Devices.Base;
 using System;
 using System.Collections.Generic;
-using MightyLittleBrush.Forms;
 
 namespace BelriZa.Core {
     public enum ERegValueType

@@ -4,12 +4,9 @@ using System.IO;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using BelriZa.Core.Model;
-using BelriZa.Core.Model.DataBase;
 using BelriZa.Core.Model.Devices;
 using BelriZa.Core.Model.Devices.Base;
 using System.Windows;
-using BelriZa.Driver.Revision2;
-using BelriZa.Core.ViewModel;
 
 namespace BelriZa.Core.Model.Devices.S300
 {

@@ -1,9 +1,9 @@
 using Microsoft.Win32;
 using BelriZa.Core;
 using BelriZa.Core.Model.Devices;
-using BelriZa.Core.Model.Devices.Base.Driver;
+using static BelriZa.Core.Model.Devices.Base.Driver;
 using BelriZa.Core.Model.Devices.S300;
-using BelriZa.Core.Model.Devices.Searcher;
+using static BelriZa.Core.Model.Devices.Searcher;
 using BelriZa.Core.View;
 using System;
 using System.Collections.Generic;

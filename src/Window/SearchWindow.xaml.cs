@@ -237,7 +237,7 @@ namespace BelriZa
             this.tbContent.Foreground = colors.Block_Foreground;
 
 
-            if ((Settings.Interface == Device.Interface.RS_485) && (searcher.Start(false, true)))
+            if ((Settings.Interface == Settings.Interfaces.RS_485) && (searcher.Start(false, true)))
             {
                 searcher.SetCountReplaces(1);
                 searcher.CurrentPage.Read();
@@ -245,7 +245,7 @@ namespace BelriZa
             else
             {
                 this.tbContent.Foreground = colors.Block_Foreground_error;
-                if (Settings.Interface != Device.Interface.RS_485) tbContent.Text = "Поиск по Ethernet временно недоступен";
+                if (Settings.Interface != Settings.Interfaces.RS_485) tbContent.Text = "Поиск по Ethernet временно недоступен";
                 else tbContent.Text = "Подключение к порту не удалось";
             }
         }

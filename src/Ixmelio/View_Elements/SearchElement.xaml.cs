@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using BelriZa.Core.Model.Devices.Searcher;
+using static BelriZa.Core.Model.Devices.Searcher;
 
 namespace BelriZa.Core.View
 {

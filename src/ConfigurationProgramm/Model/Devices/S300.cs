@@ -1,12 +1,3 @@
-using Rendalor.QModbus.Zigo;
-using BelriZa.Core.Internationalization;
-using BelriZa.Core.Model.Devices.Command;
-using BelriZa.Core.Model.Devices.Command.Pool;
-using BelriZa.Core.Model.Devices.Commands;
-using BelriZa.Core.Model.Devices.Memory;
-using BelriZa.Core.Model.Devices.Registers;
-using BelriZa.Core.Model.Devices.Validators;
-using BelriZa.Core.Model.Options;
 using BelriZa.Properties;
 using BelriZa.Core.Model.Devices.Base;
 

@@ -4,7 +4,6 @@ using System.Windows;
 using BelriZa.Core.Model.Devices;
 using BelriZa.Core.View;
 using BelriZa.Core.Model.Devices.Base;
-using BelriZa.Core.Model.Devices.Base.Packs;
 using System.Windows.Media;
 using System.Threading;
 

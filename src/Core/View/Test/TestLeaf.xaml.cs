@@ -1,5 +1,4 @@
 using BelriZa.Core.Model;
-using BelriZa.Core.Windows;
 using BelriZa.Core.Model.Devices;
 using System;
 using System.Linq;

@@ -1,5 +1,4 @@
 using BelriZa.Core.Model;
-using BelriZa.Core.Model.XT;
 using System;
 using System.Linq;
 using System.Text;

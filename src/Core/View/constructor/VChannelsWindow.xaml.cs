@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using BelriZa.Core;
-using BelriZa.Core.Panel;
 
 namespace BelriZa.Core.View.Constructor
 {

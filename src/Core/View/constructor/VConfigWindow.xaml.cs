@@ -2,9 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using BelriZa.Core.Global;
-using BelriZa.Core.VModel;
-using BelriZa.Core.VModel.ObEditModels;
 
 namespace BelriZa.Core.View.Constructor {
     /// <summary>

@@ -1,4 +1,4 @@
-using BelriZa.Core.Model.Devices.Searcher;
+using static BelriZa.Core.Model.Devices.Searcher;
 using System;
 using System.Windows;
 using System.Windows.Controls;

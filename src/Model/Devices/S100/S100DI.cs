@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
-using BelriZa.Core.Model.Base;
 using BelriZa.Core.Model.Devices.Base;
 using BelriZa.Core.View.S100;
 using System.Linq;

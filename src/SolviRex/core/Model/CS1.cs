@@ -389,9 +389,9 @@ namespace BelriZa.Core.Model.Devices
                 .AddComboBoxValue(new ComboBoxValue("6.25 Гц", (Byte)14))
                 .AddComboBoxValue(new ComboBoxValue("4.17 Гц", (Byte)15)) as TRegister_Child).AddChild(new TRegister_Child(pageAI, reg4101, 0x0008, 8, false, "", ERegValueType.UInt8, (Byte)0, ERegVisionType.ComboBox) { IsHidden = true }));
 
-            pageAI.Registers.Add(0x4102, new TRegister_Mega(pageAI, 0x4102, false, "Пользовательский диапазон - минимум", Core.Model.Devices.Base.ERegValueType.Float32, null, ERegVisionType.Float) { ToolTip = "* При выходе значения за предел пользовательского диапазона - будет сформирован соответствующий бит статуса ошибки\r\n* Возможность задавать выходу значение ошибки при выходе входа за предел диапазона\r\n* Участвует в расчтёте масштабируемых коэффициентов, при управлении выхода от входа" });
-            pageAI.Registers.Add(0x4104, new TRegister_Mega(pageAI, 0x4104, false, "Пользовательский диапазон - максимум", Core.Model.Devices.Base.ERegValueType.Float32, null, ERegVisionType.Float));
-            pageAI.Registers.Add(0x4106, new TRegister_Mega(pageAI, 0x4106, false, "Коэффициент фильтрации", Core.Model.Devices.Base.ERegValueType.Float32, 1f, ERegVisionType.Float, true) { ToolTip = "Чем меньше значение, тем сильнее фильтрация" });
+            pageAI.Registers.Add(0x4102, new TRegister_Mega(pageAI, 0x4102, false, "Пользовательский диапазон - минимум", ERegValueType.Float32, null, ERegVisionType.Float) { ToolTip = "* При выходе значения за предел пользовательского диапазона - будет сформирован соответствующий бит статуса ошибки\r\n* Возможность задавать выходу значение ошибки при выходе входа за предел диапазона\r\n* Участвует в расчтёте масштабируемых коэффициентов, при управлении выхода от входа" });
+            pageAI.Registers.Add(0x4104, new TRegister_Mega(pageAI, 0x4104, false, "Пользовательский диапазон - максимум", ERegValueType.Float32, null, ERegVisionType.Float));
+            pageAI.Registers.Add(0x4106, new TRegister_Mega(pageAI, 0x4106, false, "Коэффициент фильтрации", ERegValueType.Float32, 1f, ERegVisionType.Float, true) { ToolTip = "Чем меньше значение, тем сильнее фильтрация" });
             
             reg4100.OnValueChanged += new RegisterValueChangedDelegate(this.ChangeHightlightAnalogInput);
             reg710D.Childs[0].OnValueChanged += new RegisterValueChangedDelegate(CalcInputDiapasones);
@@ -405,8 +405,8 @@ namespace BelriZa.Core.Model.Devices
             pageAO.NeedWrite += new PageWriteDelegate(Page_NeedWrite_config);
 
             pages.Add(pageAO);
-            pageAO.Registers.Add(0x1002, new TRegister_Mega(pageAO, 0x1002, true, "Значение аналогово выхода", Core.Model.Devices.Base.ERegValueType.Float32, 0f, ERegVisionType.Float, false, true));
-            pageAO.Registers.Add(0x1010, new TRegister_Mega(pageAO, 0x1010, true, "Значение на выходе", Core.Model.Devices.Base.ERegValueType.Float32, 0f, ERegVisionType.Float)
+            pageAO.Registers.Add(0x1002, new TRegister_Mega(pageAO, 0x1002, true, "Значение аналогово выхода", ERegValueType.Float32, 0f, ERegVisionType.Float, false, true));
+            pageAO.Registers.Add(0x1010, new TRegister_Mega(pageAO, 0x1010, true, "Значение на выходе", ERegValueType.Float32, 0f, ERegVisionType.Float)
             { ToolTip = "Значение после применения масштабирующих коэффициентов" });
 
             TRegister_Parent reg4200 = new TRegister_Parent(pageAO, 0x4200);
@@ -441,12 +441,12 @@ namespace BelriZa.Core.Model.Devices
             reg4202.Childs[1].ToolTip = "Если значение входа за пределами заводского диапазона, то на выход устанавливается значение ошибки";
             reg4202.Childs[2].ToolTip = "Если значение входа за пределами пользовательского диапазона, то на выход устанавливается значение ошибки";
 
-            pageAO.Registers.Add(0x4204, new TRegister_Mega(pageAO, 0x4204, false, "Значение безопасного состояния", Core.Model.Devices.Base.ERegValueType.Float32, 0f, ERegVisionType.Float, true) { IsHidden = true });
-            pageAO.Registers.Add(0x4206, new TRegister_Mega(pageAO, 0x4206, false, "Значение ошибки", Core.Model.Devices.Base.ERegValueType.Float32, 0f, ERegVisionType.Float, true) { IsHidden = true });
-            pageAO.Registers.Add(0x4208, new TRegister_Mega(pageAO, 0x4208, true, "Масштабирование - коэффициент", Core.Model.Devices.Base.ERegValueType.Float32, 1f, ERegVisionType.Float, true) { IsHidden = true});
-            pageAO.Registers.Add(0x420A, new TRegister_Mega(pageAO, 0x420A, true, "Масштабирование - смещение", Core.Model.Devices.Base.ERegValueType.Float32, 0f, ERegVisionType.Float, true) { IsHidden = true });
-            pageAO.Registers.Add(0x420C, new TRegister_Mega(pageAO, 0x420C, false, "Пользовательский диапазон - минимум", Core.Model.Devices.Base.ERegValueType.Float32, null, ERegVisionType.Float));
-            pageAO.Registers.Add(0x420E, new TRegister_Mega(pageAO, 0x420E, false, "Пользовательский диапазон - максимум", Core.Model.Devices.Base.ERegValueType.Float32, null, ERegVisionType.Float));
+            pageAO.Registers.Add(0x4204, new TRegister_Mega(pageAO, 0x4204, false, "Значение безопасного состояния", ERegValueType.Float32, 0f, ERegVisionType.Float, true) { IsHidden = true });
+            pageAO.Registers.Add(0x4206, new TRegister_Mega(pageAO, 0x4206, false, "Значение ошибки", ERegValueType.Float32, 0f, ERegVisionType.Float, true) { IsHidden = true });
+            pageAO.Registers.Add(0x4208, new TRegister_Mega(pageAO, 0x4208, true, "Масштабирование - коэффициент", ERegValueType.Float32, 1f, ERegVisionType.Float, true) { IsHidden = true});
+            pageAO.Registers.Add(0x420A, new TRegister_Mega(pageAO, 0x420A, true, "Масштабирование - смещение", ERegValueType.Float32, 0f, ERegVisionType.Float, true) { IsHidden = true });
+            pageAO.Registers.Add(0x420C, new TRegister_Mega(pageAO, 0x420C, false, "Пользовательский диапазон - минимум", ERegValueType.Float32, null, ERegVisionType.Float));
+            pageAO.Registers.Add(0x420E, new TRegister_Mega(pageAO, 0x420E, false, "Пользовательский диапазон - максимум", ERegValueType.Float32, null, ERegVisionType.Float));
             
             reg4200.Childs[0].OnValueChanged += new RegisterValueChangedDelegate(CalcAnalogOutputControl);
             reg4200.Childs[1].OnValueChanged += new RegisterValueChangedDelegate(ChangeHightlightAnalogOutput);
@@ -460,7 +460,7 @@ namespace BelriZa.Core.Model.Devices
             pageDO.NeedRead += new PageReadDelegate(Page_NeedRead);
             pageDO.NeedWrite += new PageWriteDelegate(Page_NeedWrite_config);
             pages.Add(pageDO);
-            pageDO.Registers.Add(0x1004, new TRegister_Simply(pageDO, 0x1004, true, "Значение дискретного выхода", Core.Model.Devices.Base.ERegValueType.UInt16, (UInt16)0, ERegVisionType.ComboBox, false, true)
+            pageDO.Registers.Add(0x1004, new TRegister_Simply(pageDO, 0x1004, true, "Значение дискретного выхода", ERegValueType.UInt16, (UInt16)0, ERegVisionType.ComboBox, false, true)
             .AddComboBoxValue(new ComboBoxValue("False", (UInt16)0)).AddComboBoxValue(new ComboBoxValue("True", (UInt16)1)) as TRegister_Simply);
 
             TRegister_Parent reg4300 = new TRegister_Parent(pageDO, 0x4300);
@@ -507,8 +507,8 @@ namespace BelriZa.Core.Model.Devices
             reg4301.Childs[5].ToolTip = "Если значение аналогового выхода за пределами заводского, то на цифровой выход устанавливается значение ошибки";
             reg4301.Childs[6].ToolTip = "Если значение аналогового выхода за пределами пользовательского, то на цифровой выход устанавливается значение ошибки";
             reg4301.Childs[7].ToolTip = "При возникновение сетевого таймаута по RS-485, на выход устанавливается значение ошибки";
-            pageDO.Registers.Add(0x4302, new TRegister_Mega(pageDO, 0x4302, false, "Значение установки в 1", Core.Model.Devices.Base.ERegValueType.Float32, 0f, ERegVisionType.Float) { IsHidden = true });
-            pageDO.Registers.Add(0x4304, new TRegister_Mega(pageDO, 0x4304, false, "Значение сброса в 0", Core.Model.Devices.Base.ERegValueType.Float32, 0f, ERegVisionType.Float) { IsHidden = true });
+            pageDO.Registers.Add(0x4302, new TRegister_Mega(pageDO, 0x4302, false, "Значение установки в 1", ERegValueType.Float32, 0f, ERegVisionType.Float) { IsHidden = true });
+            pageDO.Registers.Add(0x4304, new TRegister_Mega(pageDO, 0x4304, false, "Значение сброса в 0", ERegValueType.Float32, 0f, ERegVisionType.Float) { IsHidden = true });
             (pageDO.Registers[0x4302] as TRegister_Mega).ToolTip = "Значение аналоговых входа или выхода, при котором цифровой выход переходит в состояние логической 1";
             (pageDO.Registers[0x4304] as TRegister_Mega).ToolTip = "Значение аналоговых входа или выхода, при котором цифровой выход переходит в состояние логического 0";
 

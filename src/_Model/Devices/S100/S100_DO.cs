@@ -1,5 +1,4 @@
 using BelriZa.Core.Model.Devices.Base;
-using BelriZa.Core.Model.Devices.Delegates;
 using BelriZa.Core.View.S100;
 using System;
 using System.Collections.Generic;

@@ -359,7 +359,7 @@ namespace BelriZa.Core.Model.Devices.S100
 
                 // создаём атрибуты
                 CreateAttributeForElement(doc, ref xe, "Name", "S100");
-                CreateAttributeForElement(doc, ref xe, "Type", Convert.ToUInt16((Pages[CONST_PAGEINDEX_INDENTIFY].Registers[30000] as Base.IRegisterVision).Value).ToString("X4"));
+                CreateAttributeForElement(doc, ref xe, "Type", Convert.ToUInt16((Pages[CONST_PAGEINDEX_INDENTIFY].Registers[30000] as IRegisterVision).Value).ToString("X4"));
                 // Добавляем дочерний элемент к корневому элементу
 
                 root.AppendChild(xe);
@@ -414,14 +414,14 @@ namespace BelriZa.Core.Model.Devices.S100
 
                 XmlNode elem = doc.DocumentElement;
 
-                foreach (Base.IPage pp in Pages)
+                foreach (IPage pp in Pages)
                     pp.GenerateReadEvents = false;
 
                 String type_modul = elem.ChildNodes[0].Attributes[0].Value.ToString();
                 if (type_modul != "S100")
                 {
                     MakeException("Модуль в файле не принадлежит линейке S100!");
-                    foreach (Base.IPage pp in Pages)
+                    foreach (IPage pp in Pages)
                         pp.GenerateReadEvents = true;
                     return false;
                 }
@@ -430,7 +430,7 @@ namespace BelriZa.Core.Model.Devices.S100
                 if (tipe != 0x6600)
                 {
                     MakeException("Тип сохранённой конфигурации не совпадает с модулем AO4!");
-                    foreach (Base.IPage pp in Pages)
+                    foreach (IPage pp in Pages)
                         pp.GenerateReadEvents = true;
                     return false;
                 }
@@ -439,7 +439,7 @@ namespace BelriZa.Core.Model.Devices.S100
                 {
                     if (p.Name != "Page") throw new Exception();
                     name = p.Attributes["Header"].Value;
-                    foreach (Base.IPage pp in Pages)
+                    foreach (IPage pp in Pages)
                     {
                         if (pp.Header.Equals(name))
                         {
@@ -453,14 +453,14 @@ namespace BelriZa.Core.Model.Devices.S100
                         }
                     }
                 }
-                foreach (Base.IPage pp in Pages)
+                foreach (IPage pp in Pages)
                     pp.GenerateReadEvents = true;
                 return true;
             }
             catch (Exception)
             {
                 MakeException("Файл регистров повреждён либо имеет неверный формат");
-                foreach (Base.IPage pp in Pages)
+                foreach (IPage pp in Pages)
                     pp.GenerateReadEvents = true;
                 return false;
             }
@@ -632,12 +632,12 @@ namespace BelriZa.Core.Model.Devices.S100
                 for (int j = 0; j < regs1.Length; j++)
                 {
                     UInt32 reg = regs1[j];
-                    foreach (Base.IPage pp in Pages)
+                    foreach (IPage pp in Pages)
                     {
                         if (pp.Registers.ContainsKey(reg))
                         {
                             int index = 1;
-                            Base.IRegisterMemory reg1 = pp.Registers[reg];
+                            IRegisterMemory reg1 = pp.Registers[reg];
                             if (reg1 is TRegister_Mega)
                                 index = (reg1 as TRegister_Mega).Length;
 

@@ -1,6 +1,6 @@
 using BelriZa.Core.Model.Devices;
 using BelriZa.Core.Model.Devices.S300;
-using BelriZa.Core.Model.Devices.Searcher;
+using static BelriZa.Core.Model.Devices.Searcher;
 using System;
 using System.Media;
 using System.Windows;

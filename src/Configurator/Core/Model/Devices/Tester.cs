@@ -1,6 +1,4 @@
 using BelriZa.Core.Model.Devices.Base;
-using BelriZa.Core.Model.Files.Base;
-using BelriZa.Core.Model.Parameters.Base;
 using System;
 using System.Collections.Generic;
 using System.IO;

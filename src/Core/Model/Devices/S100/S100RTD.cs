@@ -1,5 +1,4 @@
 using BelriZa.Core.Model.Devices.Base;
-using BelriZa.Core.Model.Devices.S100.Pages;
 using BelriZa.Core.View.S100;
 using System;
 using System.Collections.Generic;
@@ -31,7 +30,7 @@ namespace BelriZa.Core.Model.Devices.S100 {
             : base(_addres) {
             onAnswer += AnalyzeAnswerRTU;
             #region страница 0
-            IPage p0 = new TPage(this, 4, 0, true, false, "Идентификатор", isHaveRead: true);
+            IPage p0 = new TPage(this, 4, 0, true, false, "Идентификатор", true);
             p0.NeedRead += Page_NeedRead;
             pages.Add(p0);
 
@@ -44,7 +43,7 @@ namespace BelriZa.Core.Model.Devices.S100 {
                 .AddComboBoxValue(new ComboBoxValue("UI-4", 108))
                 .AddComboBoxValue(new ComboBoxValue("UAI-4", 109))
                 .AddComboBoxValue(new ComboBoxValue("RTD-6", 106))
-                .AddComboBoxValue(new ComboBoxValue("TC-8", 107)));
+                .AddComboBoxValue(new ComboBoxValue("TC-8", 107)) as TRegister_Simply);
 
             p0.Registers.Add(30001, new TRegister_Simply(p0, 30001, true, "Версия ВПО", ERegValueType.UInt16, 0, ERegVisionType.Hex));
             p0.Registers.Add(30002, new TRegister_Simply(p0, 30002, true, "Конструктивное исполнение модуля", ERegValueType.UInt16, 0, ERegVisionType.Numeric));
@@ -139,7 +138,7 @@ namespace BelriZa.Core.Model.Devices.S100 {
             #endregion страница 0
             #region страница 1
 
-            IPage p1 = new TPage(this, 4, 0, true, false, "Входы", isHaveRead: true);
+            IPage p1 = new TPage(this, 4, 0, true, false, "Входы", true);
             p1.NeedRead += Page_NeedRead;
             pages.Add(p1);
 
@@ -153,7 +152,7 @@ namespace BelriZa.Core.Model.Devices.S100 {
             #endregion страница 1
             #region страница 2
 
-            IPage p2 = new TPage(this, 4, 0, true, true, "Статус", isHaveRead: true);
+            IPage p2 = new TPage(this, 4, 0, true, true, "Статус", true);
             p2.NeedRead += Page_NeedRead;
             pages.Add(p2);
 
@@ -249,16 +248,16 @@ namespace BelriZa.Core.Model.Devices.S100 {
                     .AddComboBoxValue(new ComboBoxValue("38400", 384))
                     .AddComboBoxValue(new ComboBoxValue("57600", 576))
                     .AddComboBoxValue(new ComboBoxValue("115200", 1152))
-                    .AddComboBoxValue(new ComboBoxValue("230400", 2304)));
+                    .AddComboBoxValue(new ComboBoxValue("230400", 2304)) as TRegister_Simply);
 
             p3.Registers.Add(45002, new TRegister_Simply(p3, 45002, false, "Четность", ERegValueType.UInt16, 0, ERegVisionType.ComboBox)
                     .AddComboBoxValue(new ComboBoxValue("нет", 0))
                     .AddComboBoxValue(new ComboBoxValue("even", 1))
-                    .AddComboBoxValue(new ComboBoxValue("odd", 2)));
+                    .AddComboBoxValue(new ComboBoxValue("odd", 2)) as TRegister_Simply);
 
             p3.Registers.Add(45003, new TRegister_Simply(p3, 45003, false, "Количество стоп-бит", ERegValueType.UInt16, 1, ERegVisionType.ComboBox)
                     .AddComboBoxValue(new ComboBoxValue("1", 1))
-                    .AddComboBoxValue(new ComboBoxValue("2", 2)));
+                    .AddComboBoxValue(new ComboBoxValue("2", 2)) as TRegister_Simply);
 
             p3.Registers.Add(45004, new TRegister_Simply(p3, 45004, false, "Сетевой таймаут, сек.", ERegValueType.UInt16, 50, ERegVisionType.Multiplexor) { Multiplexor = 0.1, ToolTip = "Отсутствие обращений к модулю больше сетевого таймаута, вызывает включениеиндикатора Er1.\r\nЕсли значение в регистре равно нулю, то указанные действия невыполняются" });
 

@@ -2,8 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using BelriZa.Core.myConst.IPR;
-using BelriZa.Core.Model.Devices.Tester;
+using static BelriZa.Core.Model.Devices.Tester;
 
 namespace BelriZa.Core.View.Test
 {

@@ -67,7 +67,7 @@ namespace BelriZa.Core.View.S300
             { 
                 isCalcing = value;
 
-                img_enabler.Source = new BitmapImage(new Uri("/EprConfigurator;component/Icons/enabler2_" + postfix + ".png", UriKind.Relative));
+                img_enabler.Source = new BitmapImage(new Uri("/SolviRex;component/Icons/enabler2_" + postfix + ".png", UriKind.Relative));
             }
         }
 
@@ -83,12 +83,12 @@ namespace BelriZa.Core.View.S300
 
         private void tbl_enabler_MouseEnter(object sender, MouseEventArgs e)
         {
-            img_enabler.Source = new BitmapImage(new Uri("/EprConfigurator;component/Icons/enabler2_" + postfix + "_directed.png", UriKind.Relative));
+            img_enabler.Source = new BitmapImage(new Uri("/SolviRex;component/Icons/enabler2_" + postfix + "_directed.png", UriKind.Relative));
         }
 
         private void tbl_enabler_MouseLeave(object sender, MouseEventArgs e)
         {
-            img_enabler.Source = new BitmapImage(new Uri("/EprConfigurator;component/Icons/enabler2_" + postfix + ".png", UriKind.Relative));
+            img_enabler.Source = new BitmapImage(new Uri("/SolviRex;component/Icons/enabler2_" + postfix + ".png", UriKind.Relative));
         }
 
         private void tbl_enabler_MouseDown(object sender, MouseButtonEventArgs e)

@@ -14,7 +14,7 @@ using System.Threading;
 using System.Net;
 using System.IO;
 using System.Reflection;
-using BelriZa.Core.Model.Devices.Searcher;
+using static BelriZa.Core.Model.Devices.Searcher;
 
 
 namespace BelriZa.Core.View

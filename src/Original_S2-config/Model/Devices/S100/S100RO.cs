@@ -15,6 +15,7 @@ namespace BelriZa.Core.Model.Devices.S100
     /// </summary>
     public class S100RO : Driver, IDevice
     {
+        private enum FALSETRUE : byte { FALSE = 0, TRUE = 1 }
         public bool IsNeedLockCalibr { get { return true; } }
         /// <summary>
         /// событие вызывается после обработки поступающего пакета
@@ -164,8 +165,8 @@ namespace BelriZa.Core.Model.Devices.S100
             #endregion
             #region Страницы выхода
             IPage page_outputs = new TPage(this,
-                (byte)EFunctionRead.Read_HoldingRegisters_3,
-                (byte)EFunctionWrite.Write_16,
+                Read_Holdings,
+                Write_Group,
                 false, false, "Выходы", true);
             page_outputs.NeedRead += Page_NeedRead;
             page_outputs.NeedWrite += Page_NeedWrite;
@@ -228,7 +229,7 @@ namespace BelriZa.Core.Model.Devices.S100
             #endregion
 
             #region Интерфейс
-            IPage page_interface_config = new TPage(this, (byte)EFunctionRead.Read_HoldingRegisters_3, (byte)EFunctionWrite.Write_16, false, false, "Интерфейс");
+            IPage page_interface_config = new TPage(this, Read_Holdings, Write_Group, false, false, "Интерфейс");
             page_interface_config.NeedRead += Page_NeedRead;
             page_interface_config.NeedWrite += Page_NeedWrite_config;
             pages.Add(page_interface_config);
@@ -257,7 +258,7 @@ namespace BelriZa.Core.Model.Devices.S100
             #endregion
 
             #region Конфигурация выходов
-            IPage page_outputs_config = new TPage(this, (byte)EFunctionRead.Read_HoldingRegisters_3, (byte)EFunctionWrite.Write_16, false, false, "Конфигурация");
+            IPage page_outputs_config = new TPage(this, Read_Holdings, Write_Group, false, false, "Конфигурация");
             page_outputs_config.NeedRead += Page_NeedRead;
             page_outputs_config.NeedWrite += Page_NeedWrite_config;
             pages.Add(page_outputs_config);

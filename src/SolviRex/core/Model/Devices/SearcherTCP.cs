@@ -4,8 +4,6 @@ using System.IO;
 using System.Threading;
 using System.Timers;
 using System.Windows.Controls;
-using BelriZa.Language;
-using BelriZa.Core.Misc;
 using BelriZa.Core.Model.Devices.Base;
 using Timer = System.Timers.Timer;
 

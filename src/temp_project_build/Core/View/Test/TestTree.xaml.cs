@@ -67,7 +67,7 @@ namespace BelriZa.Core.View.Test
                     imgBack.IsEnabled = false;
                     imgSave.IsEnabled = false;
                     imgOpen.IsEnabled = false;
-                    imgPlay.Source = new BitmapImage(new Uri("/EprConfigurator;component/Icons/tree_stop.png", UriKind.Relative));
+                    imgPlay.Source = new BitmapImage(new Uri("/SolviRex;component/Icons/tree_stop.png", UriKind.Relative));
                     imgPlay.ToolTip = "Остановить тестирование";
 
                     OnMessage(this, "Тестирование запущено");
@@ -78,7 +78,7 @@ namespace BelriZa.Core.View.Test
                     imgBack.IsEnabled = true;
                     imgSave.IsEnabled = true;
                     imgOpen.IsEnabled = true;
-                    imgPlay.Source = new BitmapImage(new Uri("/EprConfigurator;component/Icons/tree_play.png", UriKind.Relative));
+                    imgPlay.Source = new BitmapImage(new Uri("/SolviRex;component/Icons/tree_play.png", UriKind.Relative));
                     imgPlay.ToolTip = "Запустить тестирование";
 
                     OnMessage(this, "Тестирование завершено!");
@@ -214,38 +214,38 @@ namespace BelriZa.Core.View.Test
 
         private void imgPlus_MouseEnter(object sender, MouseEventArgs e)
         {
-            imgPlus.Source = new BitmapImage(new Uri("/EprConfigurator;component/Icons/tree_plus_dir.png", UriKind.Relative));
+            imgPlus.Source = new BitmapImage(new Uri("/SolviRex;component/Icons/tree_plus_dir.png", UriKind.Relative));
         }
 
         private void imgPlus_MouseLeave(object sender, MouseEventArgs e)
         {
-            imgPlus.Source = new BitmapImage(new Uri("/EprConfigurator;component/Icons/tree_plus.png", UriKind.Relative));
+            imgPlus.Source = new BitmapImage(new Uri("/SolviRex;component/Icons/tree_plus.png", UriKind.Relative));
         }
 
         private void imgPlay_MouseEnter(object sender, MouseEventArgs e)
         {
             if (IsStarted)
-                imgPlay.Source = new BitmapImage(new Uri("/EprConfigurator;component/Icons/tree_stop_dir.png", UriKind.Relative));
+                imgPlay.Source = new BitmapImage(new Uri("/SolviRex;component/Icons/tree_stop_dir.png", UriKind.Relative));
             else
-                imgPlay.Source = new BitmapImage(new Uri("/EprConfigurator;component/Icons/tree_play_dir.png", UriKind.Relative));
+                imgPlay.Source = new BitmapImage(new Uri("/SolviRex;component/Icons/tree_play_dir.png", UriKind.Relative));
         }
 
         private void imgPlay_MouseLeave(object sender, MouseEventArgs e)
         {
             if (IsStarted )
-                imgPlay.Source = new BitmapImage(new Uri("/EprConfigurator;component/Icons/tree_stop.png", UriKind.Relative));
+                imgPlay.Source = new BitmapImage(new Uri("/SolviRex;component/Icons/tree_stop.png", UriKind.Relative));
             else
-                imgPlay.Source = new BitmapImage(new Uri("/EprConfigurator;component/Icons/tree_play.png", UriKind.Relative));
+                imgPlay.Source = new BitmapImage(new Uri("/SolviRex;component/Icons/tree_play.png", UriKind.Relative));
         }
 
         private void imgBack_MouseEnter(object sender, MouseEventArgs e)
         {
-            imgBack.Source = new BitmapImage(new Uri("/EprConfigurator;component/Icons/tree_home_dir.png", UriKind.Relative));
+            imgBack.Source = new BitmapImage(new Uri("/SolviRex;component/Icons/tree_home_dir.png", UriKind.Relative));
         }
 
         private void imgBack_MouseLeave(object sender, MouseEventArgs e)
         {
-            imgBack.Source = new BitmapImage(new Uri("/EprConfigurator;component/Icons/tree_home.png", UriKind.Relative));
+            imgBack.Source = new BitmapImage(new Uri("/SolviRex;component/Icons/tree_home.png", UriKind.Relative));
         }
 
         private void img_IsEnabledChanged(object sender, DependencyPropertyChangedEventArgs e)
@@ -255,22 +255,22 @@ namespace BelriZa.Core.View.Test
         
         private void imgSave_MouseEnter(object sender, MouseEventArgs e)
         {
-            imgSave.Source = new BitmapImage(new Uri("/EprConfigurator;component/Icons/tree_save_dir.png", UriKind.Relative));
+            imgSave.Source = new BitmapImage(new Uri("/SolviRex;component/Icons/tree_save_dir.png", UriKind.Relative));
         }
 
         private void imgOpen_MouseEnter(object sender, MouseEventArgs e)
         {
-            imgOpen.Source = new BitmapImage(new Uri("/EprConfigurator;component/Icons/tree_open_dir.png", UriKind.Relative));
+            imgOpen.Source = new BitmapImage(new Uri("/SolviRex;component/Icons/tree_open_dir.png", UriKind.Relative));
         }
 
         private void imgSave_MouseLeave(object sender, MouseEventArgs e)
         {
-            imgSave.Source = new BitmapImage(new Uri("/EprConfigurator;component/Icons/tree_save.png", UriKind.Relative));
+            imgSave.Source = new BitmapImage(new Uri("/SolviRex;component/Icons/tree_save.png", UriKind.Relative));
         }
 
         private void imgOpen_MouseLeave(object sender, MouseEventArgs e)
         {
-            imgOpen.Source = new BitmapImage(new Uri("/EprConfigurator;component/Icons/tree_open.png", UriKind.Relative));
+            imgOpen.Source = new BitmapImage(new Uri("/SolviRex;component/Icons/tree_open.png", UriKind.Relative));
         }
 
         private void imgSave_MouseDown(object sender, MouseButtonEventArgs e)

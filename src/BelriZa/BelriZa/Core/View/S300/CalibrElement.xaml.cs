@@ -1,4 +1,3 @@
-using BelriZa.Core.Complex;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,3 @@
-using BelriZa.Core.Model.Devices.Solar.S2v96;
-using S2v96MainService.Resources;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,7 +6,6 @@ using System.Xml;
 
 namespace BelriZa.Core.Model.Devices.Base
 {
-    public delegate bool PackAnswerDelegate(Pack SentPack, Pack RecievedPack);
 
     public class Driver
     {

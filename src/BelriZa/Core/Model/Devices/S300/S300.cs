@@ -1,12 +1,4 @@
-using libPritatra.DLL_Imports;
-using BelriZa.Core.Enum;
-using BelriZa.Core.Global.Base;
-using BelriZa.Core.Global.Constants;
 using BelriZa.Core.Model.Devices.Base;
-using BelriZa.Core.Model.Devices.Base.ChannelBase;
-using BelriZa.Core.Model.Devices.S300.Channels;
-using BelriZa.Models;
-using BelriZa.ViewModels;
 
 namespace BelriZa.Core.Model.Devices.S300
 {

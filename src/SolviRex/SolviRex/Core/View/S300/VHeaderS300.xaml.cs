@@ -12,6 +12,7 @@ using System.Windows.Controls;
 
 namespace BelriZa.Core.View.S300
 {
+    using S300 = BelriZa.Core.Model.Devices.S300.S300;
     /// <summary>
     /// Логика взаимодействия для VHeaderS300.xaml
     /// </summary>

@@ -7,7 +7,6 @@ using System.IO;
 using System.Windows.Controls;
 using System.Threading;
 using BelriZa.Core.View.S100;
-using BelriZa.Core.Model.Devices.CM4x0.Equipment;
 
 namespace BelriZa.Core.Model.Devices.S100
 {
@@ -41,7 +40,7 @@ namespace BelriZa.Core.Model.Devices.S100
                 .AddComboBoxValue(new ComboBoxValue("UI-4", (ushort)108))
                 .AddComboBoxValue(new ComboBoxValue("UAI-4", (ushort)109))
                 .AddComboBoxValue(new ComboBoxValue("RTD-6", (ushort)106))
-                .AddComboBoxValue(new ComboBoxValue("TC-8", (ushort)107)));
+                .AddComboBoxValue(new ComboBoxValue("TC-8", (ushort)107)) as TRegister_Simply);
             page.Registers.Add(30001, new TRegister_Simply(page, 30001, true, "Версия ВПО", ERegValueType.UInt16, (ushort)0, ERegVisionType.Hex));
             page.Registers.Add(30002, new TRegister_Simply(page, 30002, true, "Конструктивное исполнение модуля", ERegValueType.UInt16, (ushort)0, ERegVisionType.Numeric));
             page.Registers.Add(30003, new TRegister_Simply(page, 30003, true, "Заводской номер", ERegValueType.UInt16, (ushort)0, ERegVisionType.Numeric));
@@ -261,14 +260,14 @@ namespace BelriZa.Core.Model.Devices.S100
                 .AddComboBoxValue(new ComboBoxValue("38400", 384u))
                 .AddComboBoxValue(new ComboBoxValue("57600", 576u))
                 .AddComboBoxValue(new ComboBoxValue("115200", 1152u))
-                .AddComboBoxValue(new ComboBoxValue("230400", 2304u)));
+                .AddComboBoxValue(new ComboBoxValue("230400", 2304u)) as TRegister_Simply);
             page.Registers.Add(45002, new TRegister_Simply(page, 45002, false, "Четность", ERegValueType.UInt16, (ushort)0, ERegVisionType.ComboBox)
                 .AddComboBoxValue(new ComboBoxValue("нет", 0u))
                 .AddComboBoxValue(new ComboBoxValue("even", 1u))
-                .AddComboBoxValue(new ComboBoxValue("odd", 2u)));
+                .AddComboBoxValue(new ComboBoxValue("odd", 2u)) as TRegister_Simply);
             page.Registers.Add(45003, new TRegister_Simply(page, 45003, false, "Количество стоп-бит", ERegValueType.UInt16, (ushort)1, ERegVisionType.ComboBox)
                 .AddComboBoxValue(new ComboBoxValue("1", 1u))
-                .AddComboBoxValue(new ComboBoxValue("2", 2u)));
+                .AddComboBoxValue(new ComboBoxValue("2", 2u)) as TRegister_Simply);
             page.Registers.Add(45004, new TRegister_Simply(page, 45004, false, "Сетевой таймаут, сек.", ERegValueType.UInt16, (ushort)50, ERegVisionType.Multiplexor) { ToolTip = "Отсутствие обращений к модулю больше сетевого таймаута, вызывает включение" + "индикатора Er1." + Environment.NewLine + "Если значение в регистре равно нулю, то указанные действия не" + "выполняются", Multiplexor = 0.1 });
 
             page = new TPage(this, 3, 0x10, false, false, "Конфигурация");

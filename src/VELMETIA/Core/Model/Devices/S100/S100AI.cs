@@ -9,13 +9,10 @@ using System.Windows.Controls;
 
 using BelriZa.Core.View.S100;
 
-using BelriZa.Core.Model.Interface;
-using BelriZa.Core.Model.Hardware;
 using BelriZa.Core.Model.Devices.Base;
 
 using System.Windows;
 using System.Printing;
-using BelriZa.Core.Model.Devices.Constructor;
 
 namespace BelriZa.Core.Model.Devices.S100
 {

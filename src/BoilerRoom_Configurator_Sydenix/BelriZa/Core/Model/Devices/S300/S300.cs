@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using BelriZa.Core.Model.Devices.Base;
-using BelriZa.Core.Model.Registers;
 
-using BelriZa.Core.Model.Registers.Simply;
 using System.Windows.Controls;
 
 namespace BelriZa.Core.Model.Devices.S300

@@ -1,5 +1,3 @@
-using BelriZa.Core.Model.Devices.Structures;
-using BelriZa.Core.Model.Devices.Structures.Data.S300;
 
 namespace BelriZa.Core.Model.Devices.S300 {
 	/// <summary>
