@@ -6,10 +6,7 @@ using System.Xml;
 using System.Windows.Controls;
 using System.Threading;
 using BelriZa.Core.View.S100;
-using BelriZa.Core.Model.Devices.Computers;
 using BelriZa.Core.Model.Devices.Base;
-using BelriZa.Core.Model.Modbus;
-using BelriZa.Core.Model.Devices.Controllers;
 
 namespace BelriZa.Core.Model.Devices.S100
 {
@@ -109,9 +106,14 @@ namespace BelriZa.Core.Model.Devices.S100
         UserControl vheader = null;
         #endregion
         #region Обмен
-        public S100UAI(byte _addres)
+        private readonly ushort moduleType;
+        private readonly string moduleName;
+        public S100UAI(byte _addres) : this(_addres, 0x6D, "UAI-4") { }
+        protected S100UAI(byte _addres, ushort _moduleType, string _moduleName)
             : base(_addres)
         {
+            moduleType = _moduleType;
+            moduleName = _moduleName;
             onAnswer += AnalyzeAnswerRTU;
 #region Создаём регистры           
 
@@ -119,7 +121,7 @@ namespace BelriZa.Core.Model.Devices.S100
             IPage page;
             pages.Add(page = new TPage(this, 4, 0, true, false, "Идентификатор", true));/*Страница регистров*/ 
             page.NeedRead += Page_NeedRead;
-            page.Registers.Add(30000, new TRegister_Simply(page, 30000, true, "Тип модуля", ERegValueType.UInt16, (ushort)0x6D, ERegVisionType.ComboBox).AddComboBoxValue(new ComboBoxValue("DI-16", (ushort)0x67)).AddComboBoxValue(new ComboBoxValue("DO-16", (ushort)0x68)).AddComboBoxValue(new ComboBoxValue("RO-8", (ushort)0x70)).AddComboBoxValue(new ComboBoxValue("AI-6", (ushort)0x65)).AddComboBoxValue(new ComboBoxValue("AO-4", (ushort)0x66)).AddComboBoxValue(new ComboBoxValue("UI-4", (ushort)0x6C)).AddComboBoxValue(new ComboBoxValue("UAI-4", (ushort)0x6D)).AddComboBoxValue(new ComboBoxValue("RTD-6", (ushort)0x6A)).AddComboBoxValue(new ComboBoxValue("TC-8", (ushort)0x6B)) as TRegister_Simply);/*Регистр "Тип модуля"*/
+            page.Registers.Add(30000, new TRegister_Simply(page, 30000, true, "Тип модуля", ERegValueType.UInt16, moduleType, ERegVisionType.ComboBox).AddComboBoxValue(new ComboBoxValue("DI-16", (ushort)0x67)).AddComboBoxValue(new ComboBoxValue("DO-16", (ushort)0x68)).AddComboBoxValue(new ComboBoxValue("RO-8", (ushort)0x70)).AddComboBoxValue(new ComboBoxValue("AI-6", (ushort)0x65)).AddComboBoxValue(new ComboBoxValue("AO-4", (ushort)0x66)).AddComboBoxValue(new ComboBoxValue("UI-4", (ushort)0x6C)).AddComboBoxValue(new ComboBoxValue("UAI-4", (ushort)0x6D)).AddComboBoxValue(new ComboBoxValue("RTD-6", (ushort)0x6A)).AddComboBoxValue(new ComboBoxValue("TC-8", (ushort)0x6B)) as TRegister_Simply);/*Регистр "Тип модуля"*/
             page.Registers.Add(30001, new TRegister_Simply(page, 30001, true, "Версия ВПО", ERegValueType.UInt16, (ushort)0, ERegVisionType.Hex));/*Регистр "Версия ВПО"*/
             page.Registers.Add(30002, new TRegister_Simply(page, 30002, true, "Конструктивное исполнение модуля", ERegValueType.UInt16, (ushort)0, ERegVisionType.Numeric));/*Регистр "Конструктивное исполнение модуля"*/
             page.Registers.Add(30003, new TRegister_Simply(page, 30003, true, "Заводской номер", ERegValueType.UInt16, (ushort)0, ERegVisionType.Numeric));/*Регистр "Заводской номер"*/
@@ -303,7 +305,7 @@ namespace BelriZa.Core.Model.Devices.S100
 
             List<TRegister_Simply> temp = new List<TRegister_Simply>();
             foreach (KeyValuePair<uint, IRegisterMemory> reg in Pages[CONST_PAGEINDEX_INPUTS].Registers) temp.Add((reg.Value as TRegister_Simply));
-            vheader = new VHeaderS100(temp, (pages[CONST_PAGEINDEX_INDENTIFY].Registers[30000U] as TRegister_Simply), "UAI-4", 0X6D00, (pages[CONST_PAGEINDEX_STATUS].Registers[30028U] as TRegister_Parent));
+            vheader = new VHeaderS100(temp, (pages[CONST_PAGEINDEX_INDENTIFY].Registers[30000U] as TRegister_Simply), moduleName, (ushort)(moduleType << 8), (pages[CONST_PAGEINDEX_STATUS].Registers[30028U] as TRegister_Parent));
 
             onStop += Driver_onStop;
             onNeedStop += Driver_onStop;
@@ -663,9 +665,9 @@ namespace BelriZa.Core.Model.Devices.S100
                     return false;
                 }
                 UInt32 type_string = Convert.ToUInt16(((xRoot.ChildNodes[0] as XmlNode).Attributes[1] as XmlAttribute).Value, 16);
-                if (type_string != 0x6C00)
+                if (type_string != moduleType << 8)
                 {
-                    MakeException("Тип сохранённой конфигурации не совпадает с модулем UI4!");
+                    MakeException("Тип сохранённой конфигурации не совпадает с модулем " + moduleName + "!");
                     foreach (IPage page in Pages) page.GenerateReadEvents = true;
                     return false;
                 }
