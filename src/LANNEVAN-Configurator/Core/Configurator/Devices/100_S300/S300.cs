@@ -3,17 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using BelriZa.Core.Model;
 using BelriZa.Core.Model.Devices.Base;
-using BelriZa.Core.Model.Devices.Base.Registers;
 using System.Reflection.Emit;
-using BelriZa.Core.Model.Devices.CommonRegisters;
 
 namespace BelriZa.Core.Model.Devices.S300
 {
     public partial class S300: Driver, IDevice
     {
         #region Поля
-        private bool isConfirmWrite;
-        private bool isConfirmReload;
         #endregion
 
         #region Свойства
@@ -623,7 +619,7 @@ namespace BelriZa.Core.Model.Devices.S300
                     break;
                 case 14: //ТСП «Pt 100-ОСВН-3.850»
                     (page.Registers[reg_min] as TRegister_Mega).Value = (float)(-60);
-                    (page.Registers[reg_max] as TRegister_Mega).Value = (float)(-250);
+                    (page.Registers[reg_max] as TRegister_Mega).Value = (float)(250);
                     break;
                 case 15: // Ом 400
                     (page.Registers[reg_min] as TRegister_Mega).Value = (float)0;
@@ -720,7 +716,7 @@ namespace BelriZa.Core.Model.Devices.S300
                     break;
                 case 14: //ТСП «Pt 100-ОСВН-3.850»
                     (page.Registers[reg_min] as TRegister_Mega).Value = (float)(-60);
-                    (page.Registers[reg_max] as TRegister_Mega).Value = (float)(-250);
+                    (page.Registers[reg_max] as TRegister_Mega).Value = (float)(250);
                     break;
                 case 15: // Ом 400
                     (page.Registers[reg_min] as TRegister_Mega).Value = (float)0;
