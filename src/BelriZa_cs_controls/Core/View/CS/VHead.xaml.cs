@@ -269,7 +269,6 @@ namespace BelriZa.Core.View.CS
 
             (device.Pages[2].Registers[0x4100] as TRegister_Simply).Value = loadcfg_FilterValue;
 
-            (device.Pages[3].Registers[0x4201] as TRegister_Parent).Childs[0].Value = loadcfg_OutputType;
 
             (device.Pages[3].Registers[0x420C] as TRegister_Mega).Value = loadcfg_OutputValueLow;
             (device.Pages[3].Registers[0x420E] as TRegister_Mega).Value = loadcfg_OutputValueHigh;
@@ -296,6 +295,7 @@ namespace BelriZa.Core.View.CS
             #region Сохранение конфигурации из С2-54
 
             (device.Pages[3].Registers[0x4200] as TRegister_Parent).Childs[0].Value = loadcfg_InputType;
+            (device.Pages[3].Registers[0x4201] as TRegister_Parent).Childs[0].Value = loadcfg_OutputType;
             byte[] unlock_calibr = { device.Addres, 0x06, 0x3F, 0xF0, 0xA5, 0x5A };
             device.AddPackToList(device.GeneratePack(unlock_calibr));
 
