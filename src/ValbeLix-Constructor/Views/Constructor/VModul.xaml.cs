@@ -1,4 +1,4 @@
-using BelriZa.Core.Model.Devices.Searcher;
+using static BelriZa.Core.Model.Devices.Searcher;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -107,22 +107,22 @@ namespace BelriZa.Core.View.Constructor
           if (isSelected)
           {
             UpdateLength();
-            brdBody.Background = Core.View.colors.Block_Background_selected;
-            brdBody.BorderBrush = Core.View.colors.Windows_Foreground;
-            brdBusBreaker.BorderBrush = Core.View.colors.Block_Background;
-            tb_h1.Foreground = Core.View.colors.Block_Background;
-            tb_h2.Foreground = Core.View.colors.Block_Background;
-            tb_h3.Foreground = Core.View.colors.Block_Background;
+            brdBody.Background = colors.Block_Background_selected;
+            brdBody.BorderBrush = colors.Windows_Foreground;
+            brdBusBreaker.BorderBrush = colors.Block_Background;
+            tb_h1.Foreground = colors.Block_Background;
+            tb_h2.Foreground = colors.Block_Background;
+            tb_h3.Foreground = colors.Block_Background;
             tbl_v4.Visibility = Visibility.Visible;
           }
           else
           {
-            brdBody.Background = Core.View.colors.Block_Background;
-            brdBody.BorderBrush = Core.View.colors.Canvas_Foreground;
-            brdBusBreaker.BorderBrush = Core.View.colors.Canvas_Foreground;
-            tb_h1.Foreground = Core.View.colors.Canvas_Foreground;
-            tb_h2.Foreground = Core.View.colors.Canvas_Foreground;
-            tb_h3.Foreground = Core.View.colors.Canvas_Foreground;
+            brdBody.Background = colors.Block_Background;
+            brdBody.BorderBrush = colors.Canvas_Foreground;
+            brdBusBreaker.BorderBrush = colors.Canvas_Foreground;
+            tb_h1.Foreground = colors.Canvas_Foreground;
+            tb_h2.Foreground = colors.Canvas_Foreground;
+            tb_h3.Foreground = colors.Canvas_Foreground;
             cnv1.Visibility = Visibility.Hidden;
             cnv2.Visibility = Visibility.Hidden;
             cnv3.Visibility = Visibility.Hidden;
@@ -562,7 +562,7 @@ namespace BelriZa.Core.View.Constructor
       set
       {
         isAlertColorReverce = value;
-        brdBusBreaker.Background = (value ? new SolidColorBrush(Color.FromArgb(255, 0, 128, 255)) : Core.View.colors.Windows_Foreground);
+        brdBusBreaker.Background = (value ? new SolidColorBrush(Color.FromArgb(255, 0, 128, 255)) : colors.Windows_Foreground);
         if (isAlert)
         {
           if (IsAlertColorReverce)
@@ -747,17 +747,17 @@ namespace BelriZa.Core.View.Constructor
       InitializeComponent();
       owner = _owner;
       type = _type;
-      tbl_v1.Foreground = Core.View.colors.Canvas_Foreground;
-      tbl_v2.Foreground = Core.View.colors.Canvas_Foreground;
-      tbl_v3.Foreground = Core.View.colors.Canvas_Foreground;
-      tbl_v4.Foreground = Core.View.colors.Canvas_Background;
-      brd1.Background = Core.View.colors.Canvas_Foreground;
-      brd2.Background = Core.View.colors.Canvas_Foreground;
-      brd3.Background = Core.View.colors.Canvas_Foreground;
-      brd4.Background = Core.View.colors.Canvas_Foreground;
-      brd5.Background = Core.View.colors.Canvas_Foreground;
-      brdBus.Background = (owner.IsBusBold ? Core.View.colors.Canvas_Foreground : Core.View.colors.Block_Background);
-      brdBus.BorderBrush = Core.View.colors.Canvas_Foreground;
+      tbl_v1.Foreground = colors.Canvas_Foreground;
+      tbl_v2.Foreground = colors.Canvas_Foreground;
+      tbl_v3.Foreground = colors.Canvas_Foreground;
+      tbl_v4.Foreground = colors.Canvas_Background;
+      brd1.Background = colors.Canvas_Foreground;
+      brd2.Background = colors.Canvas_Foreground;
+      brd3.Background = colors.Canvas_Foreground;
+      brd4.Background = colors.Canvas_Foreground;
+      brd5.Background = colors.Canvas_Foreground;
+      brdBus.Background = (owner.IsBusBold ? colors.Canvas_Foreground : colors.Block_Background);
+      brdBus.BorderBrush = colors.Canvas_Foreground;
       tb_h1.Text = ModulHeader1;
       tb_h2.Text = ModulHeader2;
       FillChannelIsActive();
@@ -772,13 +772,13 @@ namespace BelriZa.Core.View.Constructor
       brd3.Width = (len * 1.3) - 11;
       check_is_active();
       mi_busbreaker.Visibility = (IsS300 ? Visibility.Visible : Visibility.Collapsed);
-      brdBody.Background = (Core.View.colors.Block_Background);
-      brdBody.BorderBrush = Core.View.colors.Canvas_Foreground;
-      brdBusBreaker.Background = Core.View.colors.Windows_Foreground;
-      brdBusBreaker.BorderBrush = Core.View.colors.Canvas_Foreground;
-      tb_h1.Foreground = Core.View.colors.Canvas_Foreground;
-      tb_h2.Foreground = Core.View.colors.Canvas_Foreground;
-      tb_h3.Foreground = Core.View.colors.Canvas_Foreground;
+      brdBody.Background = (colors.Block_Background);
+      brdBody.BorderBrush = colors.Canvas_Foreground;
+      brdBusBreaker.Background = colors.Windows_Foreground;
+      brdBusBreaker.BorderBrush = colors.Canvas_Foreground;
+      tb_h1.Foreground = colors.Canvas_Foreground;
+      tb_h2.Foreground = colors.Canvas_Foreground;
+      tb_h3.Foreground = colors.Canvas_Foreground;
       cnv1.Visibility = Visibility.Hidden;
       cnv2.Visibility = Visibility.Hidden;
       cnv3.Visibility = Visibility.Hidden;
@@ -896,7 +896,7 @@ namespace BelriZa.Core.View.Constructor
           e.Handled = true;
           return;
         }
-        Point cur = e.GetPosition((IInputElement)din);
+        Point cur = e.GetPosition((IInputElement)owner.spDINs);
         if (Math.Abs(cur.X - owner.Modul_DraggedPoint.X) > 4.0 ||
             Math.Abs(cur.Y - owner.Modul_DraggedPoint.Y) > 4.0)
         {
