@@ -171,7 +171,7 @@ namespace BelriZa.Core.Model.Devices.Base
                         result.Add(i);
                     break;
                 case 21:
-                    c = (ushort)((Buffer[16] << 8) + Buffer[17]);
+                    c = (ushort)((Buffer[14] << 8) + Buffer[15]);
 
                     for (uint i = 0; i < c * 2; i++)
                         result.Add(i);
