@@ -470,6 +470,7 @@ namespace BelriZa.Core.Model.Devices
         #region Команды
         private void Tester_onStart(object sender)
         {
+            if (deviceInfoList.Count == 0) { CallNeedStop("Нет устройств для опроса"); return; }
             if(Settings_Interface==Settings.Interfaces.RS_485)
             {
                 bool f = false;
@@ -535,7 +536,7 @@ namespace BelriZa.Core.Model.Devices
                     {
                         if (deviceInfoList[a].Mode == DeviceInfo.Modes.Discrete)
                         {
-                            if (deviceInfoList[a].Discrete_Writeable == DeviceInfo.Writeables.Write)
+                            if ((deviceInfoList[a].Discrete_Writeable == DeviceInfo.Writeables.Write) == (function == 0x05))
                             {
                                 if (deviceInfoList[a].Address == addres)
                                 {
@@ -621,7 +622,7 @@ namespace BelriZa.Core.Model.Devices
 
                 int index = GetDeviceIndex(sPack);
                 if (index == -1)
-                    CallNeedStop("Нераспознаваемый пакет данных!");
+                { CallNeedStop("Нераспознаваемый пакет данных!"); return true; }
                 if (rPack.Function == sPack.Function + 128)
                 {
                     deviceInfoList[index].Loss++;

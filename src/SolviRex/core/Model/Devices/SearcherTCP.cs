@@ -182,7 +182,7 @@ namespace BelriZa.Core.Model.Devices
 			{
 				if (sPack.Function == 0x11)
 				{
-					if (offset.Length >= 3)
+					if (offset.Length >= 12)
 					{
 						if (offset[0] == 0x3D && (offset[2] == 0x0A || offset[2] == 0x0B))
 						{

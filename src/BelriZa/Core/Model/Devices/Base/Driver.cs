@@ -79,7 +79,7 @@ namespace BelriZa.Core.Model.Devices.Base
             }
 		}
 
-        private Window owner_window = null;
+        private Window owner_window;
         public Window OwnerWindow
         {
             get { return owner_window; }

@@ -730,7 +730,7 @@ namespace BelriZa.Core.Model.Devices
             if (buffer == null) return false;
             if (sPack.Function == 0x11)
             {
-                if (buffer.Length >= 3)
+                if (buffer.Length >= 12)
                 {
                     if (buffer[0] == 61 && (buffer[2] == 10 || buffer[2] == 11))
                     {
