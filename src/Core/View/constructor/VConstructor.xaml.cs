@@ -141,6 +141,7 @@ namespace BelriZa.Core.View.Constructor
         public void CopyModul(VModul modul, int din_index, int index)
         {
             AddModul(modul.type, din_index, index).CurActiveCount = modul.CurActiveCount;
+            CheckPowers();
         }
 
         public void DroppedModul(VModul modul, int din_index, int index)

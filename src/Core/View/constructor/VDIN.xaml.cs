@@ -80,7 +80,7 @@ namespace BelriZa.Core.View.Constructor
 
         public bool CanAddModul(VLibItem item)
         {
-            return UsedLength + new VModul(owner, item.type).ModulLength <= DinWidth;
+            return UsedLength + item.ModulLength <= DinWidth;
         }
 
         public int GetLengthBefore(VModul modul)
