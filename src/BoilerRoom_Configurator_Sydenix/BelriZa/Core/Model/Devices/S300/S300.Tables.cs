@@ -35,7 +35,7 @@ namespace BelriZa.Core.Model.Devices.S300
         /// <summary>
         /// Число каналов платы
         /// </summary>
-        public static int ChannelsCount(SLOTTYPE slot)
+        private static int ChannelsCount(SLOTTYPE slot)
         {
             switch (slot)
             {
@@ -50,7 +50,7 @@ namespace BelriZa.Core.Model.Devices.S300
         /// <summary>
         /// Число точек калибровки платы (каналы на число калибруемых диапазонов, порядок окна калибровки)
         /// </summary>
-        public static int CalibrCount(SLOTTYPE slot)
+        private static int CalibrCount(SLOTTYPE slot)
         {
             switch (slot)
             {
