@@ -446,7 +446,7 @@ namespace BelriZa
                 spPages.Children.Add(dip_page);
             }
 
-            if (device is Core.Model.Devices.S100.S100UAI)
+            else if (device is Core.Model.Devices.S100.S100UAI)
             {
                 var dip_page = (device as Core.Model.Devices.S100.S100UAI).DIPS;
                 spPages.Children.Add(dip_page);

@@ -75,15 +75,7 @@ namespace SolviRex.Tests
         {
             string dir = Path.Combine(Path.GetTempPath(), "solvirex-pty-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            Process socat;
-            try
-            {
-                socat = Process.Start(new ProcessStartInfo("socat", $"pty,raw,echo=0,link={dir}/a pty,raw,echo=0,link={dir}/b") { UseShellExecute = false });
-            }
-            catch (System.ComponentModel.Win32Exception)
-            {
-                return;   // no socat on this machine: the RTU frames are covered by PackTests
-            }
+            Process socat = Process.Start(new ProcessStartInfo("socat", $"pty,raw,echo=0,link={dir}/a pty,raw,echo=0,link={dir}/b") { UseShellExecute = false });
             try
             {
                 for (int i = 0; i < 50 && !(File.Exists(dir + "/a") && File.Exists(dir + "/b")); i++) Thread.Sleep(100);

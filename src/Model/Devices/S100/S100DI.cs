@@ -241,7 +241,7 @@ namespace BelriZa.Core.Model.Devices.S100
 
                 System.Xml.XmlElement xml_identify = doc.CreateElement("Identify");
                 CreateAttributeForElement(doc, ref xml_identify, "Name", "S100");
-                CreateAttributeForElement(doc, ref xml_identify, "Type", Convert.ToUInt16((Pages[0].Registers[0x7530] as IRegisterVision).Value).ToString("X4"));
+                CreateAttributeForElement(doc, ref xml_identify, "Type", (Convert.ToUInt16((Pages[0].Registers[0x7530] as IRegisterVision).Value) << 8).ToString("X4"));
                 xml_modul.AppendChild(xml_identify);
 
                 System.Xml.XmlElement xml_pages = doc.CreateElement("Pages");

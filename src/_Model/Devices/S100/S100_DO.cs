@@ -568,7 +568,7 @@ namespace BelriZa.Core.Model.Devices.S100
 
                 XmlElement xIdentify = xDoc.CreateElement("Identify");
                 CreateAttributeForElement(xDoc, ref xIdentify, "Name", "S100");
-                CreateAttributeForElement(xDoc, ref xIdentify, "Type", Convert.ToUInt16((Pages[CONST_PAGEINDEX_INDENTIFY].Registers[30000] as IRegisterVision).Value).ToString("X4"));
+                CreateAttributeForElement(xDoc, ref xIdentify, "Type", (Convert.ToUInt16((Pages[CONST_PAGEINDEX_INDENTIFY].Registers[30000] as IRegisterVision).Value) << 8).ToString("X4"));
                 xModul.AppendChild(xIdentify);
 
                 XmlElement xPages = xDoc.CreateElement("Pages");

@@ -359,7 +359,7 @@ namespace BelriZa.Core.Model.Devices.S100
 
                 // создаём атрибуты
                 CreateAttributeForElement(doc, ref xe, "Name", "S100");
-                CreateAttributeForElement(doc, ref xe, "Type", Convert.ToUInt16((Pages[CONST_PAGEINDEX_INDENTIFY].Registers[30000] as IRegisterVision).Value).ToString("X4"));
+                CreateAttributeForElement(doc, ref xe, "Type", (Convert.ToUInt16((Pages[CONST_PAGEINDEX_INDENTIFY].Registers[30000] as IRegisterVision).Value) << 8).ToString("X4"));
                 // Добавляем дочерний элемент к корневому элементу
 
                 root.AppendChild(xe);

@@ -48,7 +48,7 @@ namespace BelriZa.Core.Model.Devices.S100 {
             p0.Registers.Add(30001, new TRegister_Simply(p0, 30001, true, "Версия ВПО", ERegValueType.UInt16, 0, ERegVisionType.Hex));
             p0.Registers.Add(30002, new TRegister_Simply(p0, 30002, true, "Конструктивное исполнение модуля", ERegValueType.UInt16, 0, ERegVisionType.Numeric));
             p0.Registers.Add(30003, new TRegister_Simply(p0, 30003, true, "Заводской номер", ERegValueType.UInt16, 0, ERegVisionType.Numeric));
-            p0.Registers.Add(30004, new TRegister_Simply(p0, 30004, true, "Дата производства", ERegValueType.UInt16, 279, ERegVisionType.DateS100));
+            p0.Registers.Add(30004, new TRegister_Simply(p0, 30004, true, "Дата производства", ERegValueType.UInt16, (ushort)279, ERegVisionType.DateS100));
             p0.Registers.Add(30005, new TRegister_Simply(p0, 30005, true, "Версия метрологической части", ERegValueType.UInt16, 0, ERegVisionType.Hex));
             p0.Registers.Add(30006, new TRegister_Simply(p0, 30006, true, "CRC метрологической части", ERegValueType.UInt16, 0, ERegVisionType.Hex));
 
@@ -494,7 +494,7 @@ namespace BelriZa.Core.Model.Devices.S100 {
 
                 XmlElement sIndetify = xDoc.CreateElement("Identify");
                 CreateAttributeForElement(xDoc, ref sIndetify, "Name", "S100");
-                CreateAttributeForElement(xDoc, ref sIndetify, "Type", Convert.ToUInt16((Pages[0].Registers[30000] as IRegisterVision).Value).ToString("X4"));
+                CreateAttributeForElement(xDoc, ref sIndetify, "Type", (Convert.ToUInt16((Pages[0].Registers[30000] as IRegisterVision).Value) << 8).ToString("X4"));
                 sModul.AppendChild(sIndetify);
 
                 XmlElement sPages = xDoc.CreateElement("Pages");

@@ -311,7 +311,7 @@ namespace BelriZa.Core.Model.Devices.S100
 
                 XmlElement el_ID = xDoc.CreateElement("Identify");
                 CreateAttributeForElement(xDoc, ref el_ID, "Name", "S100");
-                CreateAttributeForElement(xDoc, ref el_ID, "Type", Convert.ToUInt16((Pages[CONST_PAGEINDEX_INDENTIFY].Registers[0x7530] as IRegisterVision).Value).ToString("X4"));
+                CreateAttributeForElement(xDoc, ref el_ID, "Type", (Convert.ToUInt16((Pages[CONST_PAGEINDEX_INDENTIFY].Registers[0x7530] as IRegisterVision).Value) << 8).ToString("X4"));
                 element_modul.AppendChild(el_ID);
                 #endregion
 

@@ -199,13 +199,14 @@ namespace BelriZa.Core.View.S100
             bool ch_family = false;
             bool ch_name = false;
             string module_name = null;
-            UInt16 code = Convert.ToUInt16(sender.Value);
+            UInt16 code = (UInt16)(Convert.ToUInt16(sender.Value) << 8);
             if (code == 0x6700 ||
                     code == 0x6800 ||
                     code == 0x7000 ||
                     code == 0x6500 ||
                     code == 0x6600 ||
                     code == 0x6C00 ||
+                    code == 0x6D00 ||
                     code == 0x6A00 ||
                     code == 0x6B00) ch_family = true;
             if (code == default_namevalue) ch_name = true;
@@ -221,6 +222,7 @@ namespace BelriZa.Core.View.S100
                         case 0x6500: module_name = "AI-6"; break;
                         case 0x6600: module_name = "AO-4"; break;
                         case 0x6C00: module_name = "UI-4"; break;
+                        case 0x6D00: module_name = "UAI-4"; break;
                         case 0x6A00: module_name = "RTD-6"; break;
                         case 0x6B00: module_name = "TC-8"; break;
                     }

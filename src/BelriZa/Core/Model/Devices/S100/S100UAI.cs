@@ -620,7 +620,7 @@ namespace BelriZa.Core.Model.Devices.S100
                 XmlElement elem = xDoc.CreateElement("Modul");
                             XmlElement element = xDoc.CreateElement("Identify");
                                 CreateAttributeForElement(xDoc, ref element , "Name", "S100");
-                                CreateAttributeForElement(xDoc, ref element , "Type", Convert.ToUInt16((pages[CONST_PAGEINDEX_INDENTIFY].Registers[30000U] as IRegisterVision).Value).ToString("X4"));
+                                CreateAttributeForElement(xDoc, ref element , "Type", (Convert.ToUInt16((pages[CONST_PAGEINDEX_INDENTIFY].Registers[30000U] as IRegisterVision).Value) << 8).ToString("X4"));
                     elem.AppendChild(element);
                             XmlElement pel = xDoc.CreateElement("Pages");
                             foreach (IPage page in Pages)

@@ -455,7 +455,7 @@ namespace BelriZa.Core.Model.Devices.S100
                 XmlElement rootElement = doc.CreateElement("Modul");
                 XmlElement identifyElement = doc.CreateElement("Identify");
                 CreateAttributeForElement(doc, ref identifyElement, "Name", "S100");
-                CreateAttributeForElement(doc, ref identifyElement, "Type", Convert.ToUInt16((pages[0].Registers[30000] as IRegisterVision).Value).ToString("X4"));
+                CreateAttributeForElement(doc, ref identifyElement, "Type", (Convert.ToUInt16((pages[0].Registers[30000] as IRegisterVision).Value) << 8).ToString("X4"));
                 rootElement.AppendChild(identifyElement);
                 XmlElement pagesElement = doc.CreateElement("Pages");
                 foreach (IPage page in pages)

@@ -256,7 +256,7 @@ namespace BelriZa.Core.Model.Devices.S100
                 XmlElement ModulElem = _XmlDocument.CreateElement("Modul");
                 XmlElement IdentifyElem = _XmlDocument.CreateElement("Identify");
                 CreateAttributeForElement(_XmlDocument, ref IdentifyElem, "Name", "S100");
-                CreateAttributeForElement(_XmlDocument, ref IdentifyElem, "Type", Convert.ToUInt16((pages[CONST_PAGEINDEX_INDENTIFY].Registers[30000] as IRegisterVision).Value).ToString("X4"));
+                CreateAttributeForElement(_XmlDocument, ref IdentifyElem, "Type", (Convert.ToUInt16((pages[CONST_PAGEINDEX_INDENTIFY].Registers[30000] as IRegisterVision).Value) << 8).ToString("X4"));
                 ModulElem.AppendChild(IdentifyElem);
                 XmlElement PagesElem = _XmlDocument.CreateElement("Pages");
                 foreach (IPage Page in Pages)
