@@ -27,10 +27,11 @@ namespace BelriZa.Core.Model.Devices.S300
 
         #region Tables
         /// <summary>
-        /// Калибровочные коэффициенты плат (K и B по каждой точке калибровки): регистры хранения
+        /// Калибровочные коэффициенты плат: K с начала, B через 64 регистра (по 32 точки), регистры хранения.
+        /// Адреса предположены: свободное место после последней константы платы, DEF2 = DEF1 + 500
         /// </summary>
-        public const int DEF1_CALIBR_F_COEFS = 1000;
-        public const int DEF2_CALIBR_F_COEFS = 1500;
+        public const int DEF1_CALIBR_F_COEFS = 500;
+        public const int DEF2_CALIBR_F_COEFS = 1000;
 
         /// <summary>
         /// Число каналов платы
@@ -79,7 +80,7 @@ namespace BelriZa.Core.Model.Devices.S300
 
         private static TRegister_Mega AddMega(IPage page, int offset, bool isReadOnly, string header, ERegValueType type, ERegVisionType vision)
         {
-            object value = (type == ERegValueType.Float32) ? (object)0f : (type == ERegValueType.UInt32) ? (object)0u : (type == ERegValueType.UInt64) ? (object)0ul : new byte[12];
+            object value = (type == ERegValueType.Float32) ? (object)0f : (type == ERegValueType.UInt32) ? (object)0u : (type == ERegValueType.UInt64) ? (object)0ul : new byte[(type == ERegValueType.UInt48) ? 6 : 12];
             TRegister_Mega reg = new TRegister_Mega(page, (uint)offset, isReadOnly, header, type, value, vision);
             page.Registers.Add((uint)offset, reg);
             return reg;
@@ -221,7 +222,7 @@ namespace BelriZa.Core.Model.Devices.S300
                 TPage config = NewPage(Read_Holdings, Write_Group, false, false, s + " - конфигурация");
                 config.NeedWrite += Page_NeedWrite_config;
                 config.OnWriteEnd += Page_OnWriteEnd_config;
-                AddBits(config, left ? DEF1_ENABLERS : DEF2_ENABLERS, false, count, i => name + "-" + (i + 1) + ": опрос");
+                AddSimply(config, left ? DEF1_ENABLERS : DEF2_ENABLERS, false, "Опрос каналов (маска)", ERegVisionType.Hex);
                 int type_f = 0, min_f = 0, filter_f = 0, kind = 0;
                 RegisterValueChangedDelegate diapasone = null, header = null;
                 switch (slot)
@@ -264,7 +265,7 @@ namespace BelriZa.Core.Model.Devices.S300
                         diapasone = left ? (RegisterValueChangedDelegate)S300_SL_TC_ChangeDiapasone : S300_SR_TC_ChangeDiapasone;
                         header = left ? (RegisterValueChangedDelegate)ChangeChannelHeader_TC_SL : ChangeChannelHeader_TC_SR;
                         AddSimply(config, left ? DEF1_TC_CRASH : DEF2_TC_CRASH, false, "Значение при обрыве");
-                        for (int i = 0; i < 16; i++) codes.Add(AddSimply(debug = debug ?? NewPage(Read_Inputs, 0x00, true, true, "Отладка"), (left ? DEF1_TC_F_DEBUG : DEF2_TC_F_DEBUG) + i, true, s + ": код АЦП " + (i + 1)));
+                        for (int i = 0; i < (left ? DEF2_RTD_F_DEBUG - DEF1_TC_F_DEBUG : DEF1_AO_F_DEBUG - DEF2_TC_F_DEBUG); i++) codes.Add(AddSimply(debug = debug ?? NewPage(Read_Inputs, 0x00, true, true, "Отладка"), (left ? DEF1_TC_F_DEBUG : DEF2_TC_F_DEBUG) + i, true, s + ": код АЦП " + (i + 1)));
                         break;
                     case SLOTTYPE.AI: case SLOTTYPE.AIh: case SLOTTYPE.AIh4:
                         type_f = left ? DEF1_AI_F_CHTYPE : DEF2_AI_F_CHTYPE; min_f = left ? DEF1_AI_F_MINIMUM : DEF2_AI_F_MINIMUM;
@@ -308,7 +309,7 @@ namespace BelriZa.Core.Model.Devices.S300
                         (left ? hart_multipoint_regs1 : hart_multipoint_regs2).Add(AddSimply(hart, (left ? DEF1_HART_F_ARRAY : DEF2_HART_F_ARRAY) + i, false, name + "-" + (i + 1) + ": HART адрес"));
                         TPage point = NewPage(Read_Inputs, 0x00, true, false, s + " - HART " + name + "-" + (i + 1));
                         foreach (string v in new[] { "PV", "SV", "TV", "QV" })
-                            AddMega(point, (left ? DEF1_HART_PT_F : DEF2_HART_PT_F) + i * 24 + point.Registers.Count * 2, true, "HART " + v, ERegValueType.Float32, ERegVisionType.Float);
+                            AddMega(point, (left ? DEF1_HART_PT_F : DEF2_HART_PT_F) + i * 24 + point.Registers.Count * 3, true, "HART " + v, ERegValueType.UInt48, ERegVisionType.HART);
                         (left ? hart_multipoint_pages1 : hart_multipoint_pages2).Add(point);
                     }
                     multipoint.OnValueChanged += left ? (RegisterValueChangedDelegate)HART_MultiPoint1_Changed : HART_MultiPoint2_Changed;
@@ -320,13 +321,16 @@ namespace BelriZa.Core.Model.Devices.S300
                 int calibr = CalibrCount(slot);
                 if (calibr > 0)
                 {
-                    TPage coefs = NewPage(Read_Holdings, Write_Group, false, true, s + " - калибровка");
+                    TPage coefs = NewPage(Read_Holdings, Write_Group, false, true, s + " - калибровка K");
+                    TPage coefs_b = NewPage(Read_Holdings, Write_Group, false, true, s + " - калибровка B");
                     coefs.NeedWrite += Page_NeedWrite_config;
                     coefs.OnWriteEnd += Page_OnWriteEnd_autocalibr;
+                    coefs_b.NeedWrite += Page_NeedWrite_config;
+                    coefs_b.OnWriteEnd += Page_OnWriteEnd_autocalibr;
                     for (int i = 0; i < calibr; i++)
                     {
-                        TRegister_Mega k = AddMega(coefs, (left ? DEF1_CALIBR_F_COEFS : DEF2_CALIBR_F_COEFS) + i * 4, false, "Точка " + (i + 1) + ": K", ERegValueType.Float32, ERegVisionType.Float);
-                        TRegister_Mega b = AddMega(coefs, (left ? DEF1_CALIBR_F_COEFS : DEF2_CALIBR_F_COEFS) + i * 4 + 2, false, "Точка " + (i + 1) + ": B", ERegValueType.Float32, ERegVisionType.Float);
+                        TRegister_Mega k = AddMega(coefs, (left ? DEF1_CALIBR_F_COEFS : DEF2_CALIBR_F_COEFS) + i * 2, false, "Точка " + (i + 1) + ": K", ERegValueType.Float32, ERegVisionType.Float);
+                        TRegister_Mega b = AddMega(coefs_b, (left ? DEF1_CALIBR_F_COEFS : DEF2_CALIBR_F_COEFS) + 64 + i * 2, false, "Точка " + (i + 1) + ": B", ERegValueType.Float32, ERegVisionType.Float);
                         k.Value = 1f;
                         (left ? gates_sl : gates_sr).Add(k);
                         (left ? offsets_sl : offsets_sr).Add(b);
