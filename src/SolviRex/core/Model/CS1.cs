@@ -2214,8 +2214,8 @@ namespace BelriZa.Core.Model.Devices
                 XmlElement xModul = xdoc.CreateElement("Modul");
 
                 XmlElement xIdent = xdoc.CreateElement("Identify");
-                Driver.CreateAttributeForElement(xdoc, ref xIdent, "Name", Convert.ToByte((pages[0].Registers[0x0001] as TRegister_Parent).Childs[0].Value).ToString("X1"));
-                Driver.CreateAttributeForElement(xdoc, ref xIdent, "Type", Convert.ToByte((pages[0].Registers[0x0001] as TRegister_Parent).Childs[1].Value).ToString("X1"));
+                Driver.CreateAttributeForElement(xdoc, ref xIdent, "Name", Convert.ToUInt16((pages[0].Registers[0x0000] as IRegisterVision).Value).ToString("X1"));
+                Driver.CreateAttributeForElement(xdoc, ref xIdent, "Type", Convert.ToUInt16((pages[0].Registers[0x0001] as IRegisterVision).Value).ToString("X1"));
                 Driver.CreateAttributeForElement(xdoc, ref xIdent, "Version", Convert.ToUInt32((pages[0].Registers[0x0004] as IRegisterVision).Value).ToString("X8"));
                 xModul.AppendChild(xIdent);
 

@@ -13,9 +13,20 @@ namespace BelriZa.Core.View.CS
     /// </summary>
     public partial class VCalibrationWindow : Window
     {
-        private static readonly string[] input_units = { "мА", "В", "В", "Ом", "мВ" };
-        private static readonly int[] input_ranges = { 0, 2, 4, 6, 5 };
-        private static readonly float[,] input_points = { { 4f, 20f }, { 1f, 10f }, { 0.1f, 1f }, { 400f, 3900f }, { 10f, 100f } };
+        /// <summary>
+        /// Пары входа: 20 мА, 5 мА, 10 В, 5 В, 1 В, 100 мВ, 4000 и 400 Ом (4-проводное), 4000 и 400 Ом (3-проводное)
+        /// </summary>
+        private static readonly string[] input_units = { "мА", "мА", "В", "В", "В", "мВ", "Ом", "Ом", "Ом", "Ом" };
+        private static readonly float[,] input_points = { { 4f, 20f }, { 1f, 5f }, { 1f, 10f }, { 0.5f, 5f }, { 0.1f, 1f }, { 10f, 100f }, { 400f, 3900f }, { 40f, 390f }, { 400f, 3900f }, { 40f, 390f } };
+        /// <summary>
+        /// Активная пара по типу входа и младшему байту диапазона 0x4100, как её подсвечивает ChangeHightlightAnalogInput
+        /// </summary>
+        private static readonly int[][] input_pairs = { new[] { 0, 1 }, new[] { 2, 3 }, new[] { 4, 5 }, new[] { 6, 7, 8, 9 }, new[] { 5 } };
+        /// <summary>
+        /// Пары выхода: 20 мА, 5 мА, 5 В, 10 В
+        /// </summary>
+        private static readonly string[] output_units = { "мА", "мА", "В", "В" };
+        private static readonly float[,] output_points = { { 4f, 20f }, { 1f, 5f }, { 0.5f, 5f }, { 1f, 10f } };
 
         private Model.Devices.CS device;
         private IRegisterVision inputValue;
@@ -42,23 +53,26 @@ namespace BelriZa.Core.View.CS
             inputValue2 = _inputValue2;
             outputValue = _outputValue;
 
-            int input_type = Math.Min(Convert.ToInt32(_inputType.Value), input_units.Length - 1);
+            int[] pairs = input_pairs[Math.Min(Convert.ToInt32(_inputType.Value), input_pairs.Length - 1)];
+            int input_range = Convert.ToInt32(_inputDiapasone.Value);
+            int input_pair = pairs[Math.Min(input_range & 0xFF, pairs.Length - 1)];
             IPage input_page = _inputType.Page;
-            uint input_base = (_inputType as TRegister_Child).Parent.Offset + 2 + 4 * (uint)input_ranges[input_type];
+            uint input_base = (_inputType as TRegister_Child).Parent.Offset + 2 + 4 * (uint)input_pair;
             inputK = input_page.Registers[input_base] as TRegister_Mega;
             inputB = input_page.Registers[input_base + 2] as TRegister_Mega;
-            inputUnit = input_units[input_type];
-            references[0] = (input_type == 0 && Convert.ToInt32(_inputDiapasone.Value) != 0) ? 0f : input_points[input_type, 0];
-            references[1] = input_points[input_type, 1];
+            inputUnit = input_units[input_pair];
+            references[0] = (input_pair == 0 && input_range != 0) ? 0f : input_points[input_pair, 0];
+            references[1] = input_points[input_pair, 1];
 
-            bool isCurrent = Convert.ToInt32(_outputType.Value) == 0;
+            int output_range = Convert.ToInt32(_outputDiapasone.Value);
+            int output_pair = (Convert.ToInt32(_outputType.Value) == 0) ? ((output_range == 2) ? 1 : 0) : ((output_range == 1) ? 3 : 2);
             IPage output_page = _outputType.Page;
-            uint output_base = (_outputType as TRegister_Child).Parent.Offset + 0x0A + (isCurrent ? 0u : 12u);
+            uint output_base = (_outputType as TRegister_Child).Parent.Offset + 0x0A + 4 * (uint)output_pair;
             outputK = output_page.Registers[output_base] as TRegister_Mega;
             outputB = output_page.Registers[output_base + 2] as TRegister_Mega;
-            outputUnit = isCurrent ? "мА" : "В";
-            references[2] = isCurrent ? ((Convert.ToInt32(_outputDiapasone.Value) == 0) ? 4f : 0f) : 1f;
-            references[3] = isCurrent ? 20f : 10f;
+            outputUnit = output_units[output_pair];
+            references[2] = (output_pair == 0 && output_range != 0) ? 0f : output_points[output_pair, 0];
+            references[3] = output_points[output_pair, 1];
 
             inputValue.OnValueReaded += InputValue_OnValueReaded;
             timer.Interval = TimeSpan.FromMilliseconds(500);
@@ -95,7 +109,7 @@ namespace BelriZa.Core.View.CS
         {
             bool isInput = step < 2;
             spMeasured.Visibility = (step == 2 || step == 3) ? Visibility.Visible : Visibility.Collapsed;
-            tbReference.IsEnabled = step < 4;
+            tbReference.IsEnabled = step < 2;
             if (step < 4) tbReference.Text = references[step].ToString();
             tbMeasured.Text = "";
             if (isInput)
@@ -158,11 +172,11 @@ namespace BelriZa.Core.View.CS
         /// <summary>
         /// Коэффициенты по двум точкам: R - измеренные, U - эталонные значения (как в калибровке S300)
         /// </summary>
-        public static float Calc_K(float old, float R1, float R2, float U1, float U2)
+        private static float Calc_K(float old, float R1, float R2, float U1, float U2)
         {
             return (U2 - U1) / (R2 - R1) * old;
         }
-        public static float Calc_B(float old, float R1, float R2, float U1, float U2)
+        private static float Calc_B(float old, float R1, float R2, float U1, float U2)
         {
             return old + (R2 * U1 - U2 * R1) / (U2 - U1);
         }

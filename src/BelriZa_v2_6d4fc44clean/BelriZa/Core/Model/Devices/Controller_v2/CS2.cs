@@ -2027,8 +2027,8 @@ namespace BelriZa.Core.Model.Devices {
                 XmlDocument doc = new XmlDocument();
                 XmlElement modul = doc.CreateElement("Modul");
                 XmlElement identify = doc.CreateElement("Identify");
-                Driver.CreateAttributeForElement(doc, ref identify, "Name", Convert.ToByte((pages[0].Registers[0x01] as TRegister_Parent).Childs[0].Value).ToString("X1"));
-                Driver.CreateAttributeForElement(doc, ref identify, "Type", Convert.ToByte((pages[0].Registers[0x01] as TRegister_Parent).Childs[1].Value).ToString("X1"));
+                Driver.CreateAttributeForElement(doc, ref identify, "Name", Convert.ToUInt16((pages[0].Registers[0x00] as IRegisterVision).Value).ToString("X1"));
+                Driver.CreateAttributeForElement(doc, ref identify, "Type", Convert.ToUInt16((pages[0].Registers[0x01] as IRegisterVision).Value).ToString("X1"));
                 Driver.CreateAttributeForElement(doc, ref identify, "Version", Convert.ToUInt32((pages[0].Registers[0x04] as IRegisterVision).Value).ToString("X8"));
                 modul.AppendChild(identify);
                 XmlElement pagesNode = doc.CreateElement("Pages");
