@@ -32,16 +32,13 @@ namespace BelriZa.Core.View.Constructor
         {
             InitializeComponent();
             dpBody.Background = colors.Canvas_Background;
-            tblPower.Foreground = colors.Canvas_Foreground;
             foreach (Button b in spToolbar.Children.OfType<Button>())
             {
                 b.Background = colors.Block_Background;
                 b.Foreground = colors.Block_Foreground;
                 b.BorderBrush = colors.Block_Border;
             }
-            foreach (ModulTypes t in new[] { ModulTypes.POWER1, ModulTypes.POWER2, ModulTypes.POWER3, ModulTypes.POWER4, ModulTypes.POWER5, ModulTypes.POWER6 })
-                spLibrary.Children.Add(new VLibItem(this, t, "БП " + new VPower(this, t).ModulHeader2));
-            foreach (ModulTypes t in new[] { ModulTypes.CPU_S300, ModulTypes.CS1, ModulTypes.CS2, ModulTypes.S100DI, ModulTypes.S100DO, ModulTypes.S100RO,
+            foreach (ModulTypes t in new[] { ModulTypes.POWER1, ModulTypes.POWER2, ModulTypes.POWER3, ModulTypes.POWER4, ModulTypes.POWER5, ModulTypes.POWER6, ModulTypes.CPU_S300, ModulTypes.CS1, ModulTypes.CS2, ModulTypes.S100DI, ModulTypes.S100DO, ModulTypes.S100RO,
                 ModulTypes.S100AI, ModulTypes.S100AO, ModulTypes.S100RTD, ModulTypes.S100TC, ModulTypes.S100UI, ModulTypes.S100UAI })
                 spLibrary.Children.Add(new VLibItem(this, t, t.ToString()));
             AddDin();
@@ -67,10 +64,20 @@ namespace BelriZa.Core.View.Constructor
             power.Height = power.PowerHeight;
             power.OnSelection += Item_OnSelection;
             power.OnDelete += Item_OnDelete;
-            if (index < 0 || index > spPowers.Children.Count) index = spPowers.Children.Count;
-            spPowers.Children.Insert(index, power);
+            InsertPower(power, index);
             CheckPowers();
             return power;
+        }
+
+        /// <summary>
+        /// Вставка блока питания между закреплёнными сверху и снизу (index &lt; 0 - в конец)
+        /// </summary>
+        private void InsertPower(VPower power, int index)
+        {
+            spPowers.Children.Remove(power);
+            int first = GetLockedPowers(VPower.LockDirections.TOP).Count, last = spPowers.Children.Count - GetLockedPowers(VPower.LockDirections.BOTTOM).Count;
+            if (index < 0 || index > last) index = last;
+            spPowers.Children.Insert(Math.Max(index, first), power);
         }
 
         private VModul AddModul(ModulTypes type, int din_index, int index)
@@ -127,25 +134,30 @@ namespace BelriZa.Core.View.Constructor
 
         public void CopyPower(VPower power, int index)
         {
+            Set_DragOver(null, true);
             AddPower(power.type, index).MaxPowerPercent = power.MaxPowerPercent;
+            CheckPowers();
         }
 
         public void DroppedPower(VPower power, int index)
         {
+            Set_DragOver(null, true);
             if (power.IsLocked) return;
-            spPowers.Children.Remove(power);
-            spPowers.Children.Insert(Math.Min(Math.Max(index, 0), spPowers.Children.Count), power);
+            InsertPower(power, index);
             CheckPowers();
         }
 
         public void CopyModul(VModul modul, int din_index, int index)
         {
+            Set_DragOver(null, true);
             AddModul(modul.type, din_index, index).CurActiveCount = modul.CurActiveCount;
+            CheckDins();
             CheckPowers();
         }
 
         public void DroppedModul(VModul modul, int din_index, int index)
         {
+            Set_DragOver(null, true);
             if (modul.IsLocked || din_index < 0 || din_index >= spDINs.Children.Count) return;
             VDIN old_din = modul.DIN, din = spDINs.Children[din_index] as VDIN;
             if (din != old_din && !din.CanAddModul(modul)) return;
@@ -207,8 +219,6 @@ namespace BelriZa.Core.View.Constructor
             double need = Moduls.Sum(m => m.ModulPower) / 1000.0;
             double safe = Powers.Sum(p => p.SafePower);
             foreach (VPower p in Powers) p.UsedPower = (safe > 0) ? need * p.SafePower / safe : 0;
-            tblPower.Text = "Потребление: " + need.ToString("0.00") + " А, допустимо: " + safe.ToString("0.00") + " А";
-            tblPower.Foreground = (need > safe) ? colors.Block_Foreground_error : colors.Canvas_Foreground;
             if (need > safe)
             {
                 VPower upgradable = Powers.FirstOrDefault(p => p.IsCanUpgrade);
@@ -284,11 +294,6 @@ namespace BelriZa.Core.View.Constructor
             }
         }
 
-        private void btnAddDin_Click(object sender, RoutedEventArgs e)
-        {
-            AddDin();
-        }
-
         private void btnConfig_Click(object sender, RoutedEventArgs e)
         {
             VConfigWindow wnd = new VConfigWindow(dinWidth, isBusBold, isScale, isChainSolid, isChainGray);
@@ -301,6 +306,7 @@ namespace BelriZa.Core.View.Constructor
             isChainSolid = wnd.IsChainSolid;
             isChainGray = wnd.IsChainGray;
             foreach (VDIN din in Dins) din.DinWidth = dinWidth;
+            foreach (VModul m in Moduls) m.brdBus.Background = isBusBold ? colors.Canvas_Foreground : colors.Block_Background;
             CheckPowers();
         }
 

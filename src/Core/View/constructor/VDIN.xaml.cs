@@ -10,7 +10,7 @@ namespace BelriZa.Core.View.Constructor
     /// </summary>
     public partial class VDIN : UserControl
     {
-        public const double PixelsPerMm = 1.3;
+        private const double PixelsPerMm = 1.3;
         private VConstructor owner;
         private int dinWidth;
 
@@ -20,7 +20,6 @@ namespace BelriZa.Core.View.Constructor
             owner = _owner;
             brdBody.Background = colors.Canvas_Background;
             brdBody.BorderBrush = colors.Block_Border;
-            tblHeader.Foreground = colors.Canvas_Foreground;
             DinWidth = _dinWidth;
         }
 
@@ -30,7 +29,7 @@ namespace BelriZa.Core.View.Constructor
             set
             {
                 dinWidth = value;
-                Width = dinWidth * PixelsPerMm + 2;
+                MinWidth = dinWidth * PixelsPerMm + 2;
                 CheckModuls();
             }
         }
@@ -40,7 +39,7 @@ namespace BelriZa.Core.View.Constructor
             get { return spModuls.Children.OfType<VModul>().ToList(); }
         }
 
-        public int UsedLength
+        private int UsedLength
         {
             get { return Moduls.Sum(m => m.ModulLength); }
         }
@@ -49,8 +48,9 @@ namespace BelriZa.Core.View.Constructor
         {
             if (modul.DIN != null && modul.DIN != this) modul.DIN.spModuls.Children.Remove(modul);
             spModuls.Children.Remove(modul);
-            if (index < 0 || index > spModuls.Children.Count) index = spModuls.Children.Count;
-            spModuls.Children.Insert(index, modul);
+            int first = GetLockedModuls(VModul.LockDirections.LEFT).Count, last = spModuls.Children.Count - GetLockedModuls(VModul.LockDirections.RIGHT).Count;
+            if (index < 0 || index > last) index = last;
+            spModuls.Children.Insert(System.Math.Max(index, first), modul);
             modul.DIN = this;
         }
 
@@ -80,7 +80,7 @@ namespace BelriZa.Core.View.Constructor
 
         public bool CanAddModul(VLibItem item)
         {
-            return UsedLength + item.ModulLength <= DinWidth;
+            return UsedLength + VModul.GetTypeLength(item.type) <= DinWidth;
         }
 
         public int GetLengthBefore(VModul modul)
@@ -105,8 +105,6 @@ namespace BelriZa.Core.View.Constructor
                 modul.IsAlert = length > DinWidth;
                 modul.UpdateLength();
             }
-            tblHeader.Text = "DIN-рейка " + DinWidth + " мм, занято " + length + " мм";
-            tblHeader.Foreground = (length > DinWidth) ? colors.Block_Foreground_error : colors.Canvas_Foreground;
             if (owner != null && owner.spDINs.Children.Contains(this)) owner.CheckDins();
         }
 

@@ -26,12 +26,6 @@ namespace BelriZa.Core.View.Constructor
             brdBody.BorderBrush = colors.Block_Border;
         }
 
-        private int? modulLength;
-        public int ModulLength
-        {
-            get { return (int)(modulLength ?? (modulLength = new VModul(owner, type).ModulLength)); }
-        }
-
         public bool IsPower
         {
             get { return type >= ModulTypes.POWER1 && type <= ModulTypes.POWER6; }

@@ -107,6 +107,9 @@ namespace BelriZa.Core.View.Constructor
           if (isSelected)
           {
             UpdateLength();
+            cnv1.Visibility = Visibility.Visible;
+            cnv2.Visibility = Visibility.Visible;
+            cnv3.Visibility = Visibility.Visible;
             brdBody.Background = colors.Block_Background_selected;
             brdBody.BorderBrush = colors.Windows_Foreground;
             brdBusBreaker.BorderBrush = colors.Block_Background;
