@@ -21,11 +21,11 @@ namespace SolviRex.Tests
         }
 
         // as SearchWindowTCP does for one address: the first answer found stops the searcher
-        private static List<Searcher.ModulTypes> ScanTcp(ModbusDevice device, byte settingsAddress)
+        private static List<Searcher.ModulTypes> ScanTcp(ModbusDevice device)
         {
             Settings.Interface = Settings.Interfaces.Ethernet;
             Settings.TCP_Port = device.StartTcp();
-            Settings.Addres = settingsAddress;        // 0x11 is asked of every address but the configured one
+            Settings.Addres = 1;
             var found = new List<Searcher.ModulTypes>();
             var stopped = new ManualResetEventSlim();
             var searcher = new SearcherTCP(Settings.Addres);
@@ -46,17 +46,17 @@ namespace SolviRex.Tests
             using (var di = new ModbusDevice())
             {
                 di.Inputs[30000] = 0x0067;
-                Assert.Equal(new[] { Searcher.ModulTypes.S100DI }, ScanTcp(di, 1));
+                Assert.Equal(new[] { Searcher.ModulTypes.S100DI }, ScanTcp(di));
             }
             using (var s300 = new ModbusDevice())
             {
                 s300.Inputs[30000] = 0x3021;          // SR: DO16, SL: DI16
-                Assert.Equal(new[] { Searcher.ModulTypes.S300_DI_DO }, ScanTcp(s300, 1));
+                Assert.Equal(new[] { Searcher.ModulTypes.S300_DI_DO }, ScanTcp(s300));
             }
             using (var cs = new ModbusDevice())
             {
                 cs.SlaveId = SlaveId(0x01000400);
-                Assert.Equal(new[] { Searcher.ModulTypes.CS2 }, ScanTcp(cs, 2));
+                Assert.Equal(new[] { Searcher.ModulTypes.CS2 }, ScanTcp(cs));
             }
         }
 
@@ -66,7 +66,7 @@ namespace SolviRex.Tests
             using (var cs = new ModbusDevice())
             {
                 cs.SlaveId = new byte[] { 0x3D, 0x00, 0x0A };
-                Assert.Equal(new[] { Searcher.ModulTypes.Unindefined }, ScanTcp(cs, 2));
+                Assert.Equal(new[] { Searcher.ModulTypes.Unindefined }, ScanTcp(cs));
             }
         }
 

@@ -244,7 +244,7 @@ namespace BelriZa.Core.Model.Devices.S100
                             .AddComboBoxValue(new ComboBoxValue("Обрыв нагрузки", (byte)1))
                             .AddComboBoxValue(new ComboBoxValue("Перегрузка, КЗ", (byte)2))
                             .AddComboBoxValue(new ComboBoxValue("Штатная работа", (byte)0x3)) as TRegister_Child)
-                .AddChild(new TRegister_Child(page2, status1, 12, 2, false, "Ошибка канала 7", ERegValueType.Bool, (byte)0x3, ERegVisionType.ComboBox)
+                .AddChild(new TRegister_Child(page2, status1, 12, 2, false, "Ошибка канала 7", ERegValueType.UInt8, (byte)0x3, ERegVisionType.ComboBox)
                             .AddComboBoxValue(new ComboBoxValue("Замыкание на землю", (byte)0))
                             .AddComboBoxValue(new ComboBoxValue("Обрыв нагрузки", (byte)1))
                             .AddComboBoxValue(new ComboBoxValue("Перегрузка, КЗ", (byte)2))

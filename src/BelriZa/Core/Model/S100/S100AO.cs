@@ -245,19 +245,19 @@ namespace BelriZa.Core.Model.Devices.S100
 
             parent = new TRegister_Parent(page, 30028);
             page.Registers.Add(30028, parent
-                .AddChild(new TRegister_Child(page, parent, 0, 2, true, "Ошибка канала 1", ERegValueType.Bool, (byte)0, ERegVisionType.ComboBox)
+                .AddChild(new TRegister_Child(page, parent, 0, 2, true, "Ошибка канала 1", ERegValueType.UInt8, (byte)0, ERegVisionType.ComboBox)
                     .AddComboBoxValue(new ComboBoxValue("Штатная работа", (byte)0))
                     .AddComboBoxValue(new ComboBoxValue("Ниже минимального", (byte)1))
                     .AddComboBoxValue(new ComboBoxValue("Выше максимального", (byte)2)) as TRegister_Child)
-                .AddChild(new TRegister_Child(page, parent, 2, 2, true, "Ошибка канала 2", ERegValueType.Bool, (byte)0, ERegVisionType.ComboBox)
+                .AddChild(new TRegister_Child(page, parent, 2, 2, true, "Ошибка канала 2", ERegValueType.UInt8, (byte)0, ERegVisionType.ComboBox)
                     .AddComboBoxValue(new ComboBoxValue("Штатная работа", (byte)0))
                     .AddComboBoxValue(new ComboBoxValue("Ниже минимального", (byte)1))
                     .AddComboBoxValue(new ComboBoxValue("Выше максимального", (byte)2)) as TRegister_Child)
-                .AddChild(new TRegister_Child(page, parent, 4, 2, true, "Ошибка канала 3", ERegValueType.Bool, (byte)0, ERegVisionType.ComboBox)
+                .AddChild(new TRegister_Child(page, parent, 4, 2, true, "Ошибка канала 3", ERegValueType.UInt8, (byte)0, ERegVisionType.ComboBox)
                     .AddComboBoxValue(new ComboBoxValue("Штатная работа", (byte)0))
                     .AddComboBoxValue(new ComboBoxValue("Ниже минимального", (byte)1))
                     .AddComboBoxValue(new ComboBoxValue("Выше максимального", (byte)2)) as TRegister_Child)
-                .AddChild(new TRegister_Child(page, parent, 6, 2, true, "Ошибка канала 4", ERegValueType.Bool, (byte)0, ERegVisionType.ComboBox)
+                .AddChild(new TRegister_Child(page, parent, 6, 2, true, "Ошибка канала 4", ERegValueType.UInt8, (byte)0, ERegVisionType.ComboBox)
                     .AddComboBoxValue(new ComboBoxValue("Штатная работа", (byte)0))
                     .AddComboBoxValue(new ComboBoxValue("Ниже минимального", (byte)1))
                     .AddComboBoxValue(new ComboBoxValue("Выше максимального", (byte)2)) as TRegister_Child));

@@ -137,7 +137,7 @@ namespace BelriZa.Core.Model.Devices
 			if (addrCounter == 0 && (Searcher.IsSearchCS || Searcher.IsSearchS100))
 			{
 				addrCounter++;
-				if (Searcher.IsSearchCS && Addres != Settings.Addres ) AddPackToList(GeneratePack(new byte[] { Addres, 0x11 }));
+				if (Searcher.IsSearchCS) AddPackToList(GeneratePack(new byte[] { Addres, 0x11 }));
 				if (Searcher.IsSearchS100) AddPackToList(GeneratePack(new byte[] { Addres, 0x4, 0x75, 0x30, 0x00, 0x01 }));
 				StartSend();
 			}
@@ -164,7 +164,7 @@ namespace BelriZa.Core.Model.Devices
 				if (rPack.Buffer[rPack.ErrCodeIndex] == 0x06) return false;
 				else
 				{
-					OnDeviceFound(this, driverTCP.Settings_TCP_IP, Searcher.ModulTypes.Unindefined);
+					if (sPack.Function != 0x11) OnDeviceFound(this, driverTCP.Settings_TCP_IP, Searcher.ModulTypes.Unindefined);
 					if (QueueCount == 0) ReadNextAddress();
 					return true;
 				}

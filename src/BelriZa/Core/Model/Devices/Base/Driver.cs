@@ -779,7 +779,7 @@ namespace BelriZa.Core.Model.Devices.Base
 				bool good = false;
 				if(onAnswer!=null)
 					good = onAnswer(packList.SendedPack as PackTCP, pack);
-                if(isSearcher)
+                if(isSearcher && (pack.Function < 0x80 || packList.Count == 0))
                 {
                     needStop("Что-то найдено");
                 }

@@ -575,7 +575,7 @@ namespace BelriZa.Core.Model.Devices {
         }
 
         void analoginput_needread(byte function, ushort offset, ushort count_regs) {
-            AddPackToList(GeneratePack(new byte[] { Addres, 0x03, 0x71, 0x00, 0x00, 0x01 }));
+            AddPackToList(GeneratePack(new byte[] { Addres, 0x03, 0xA0, 0x00, 0x00, 0x01 }));
         }
 
         void ChangeHightlightAnalogInput(object sender, object value) {
@@ -1136,7 +1136,7 @@ namespace BelriZa.Core.Model.Devices {
         void analogoutput_needread(byte function, ushort offset, ushort count_regs) {
             if (offset != 0x1002)
                 return;
-            AddPackToList(GeneratePack(new byte[] { Addres, 0x03, 0x72, 0x00, 0x00, 0x01 }));
+            AddPackToList(GeneratePack(new byte[] { Addres, 0x03, 0xB2, 0x00, 0x00, 0x01 }));
         }
 
         void CalcAnalogOutputControl(object sender, object value) {

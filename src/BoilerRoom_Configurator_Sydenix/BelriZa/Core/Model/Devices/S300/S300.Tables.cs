@@ -204,7 +204,11 @@ namespace BelriZa.Core.Model.Devices.S300
                     values.AddRange(AddBits(channels, left ? DEF1_DISCRETE_CHANNELS : DEF2_DISCRETE_CHANNELS, !isOutput, count, i => name + "-" + (i + 1)).Childs);
                 else
                     for (int i = 0; i < count; i++)
-                        values.Add(AddMega(channels, (left ? DEF1_ANALOG_F_CHANNELS : DEF2_ANALOG_F_CHANNELS) + i * 2, !isOutput, name + "-" + (i + 1), ERegValueType.Float32, ERegVisionType.Float));
+                    {
+                        TRegister_Mega value = AddMega(channels, (left ? DEF1_ANALOG_F_CHANNELS : DEF2_ANALOG_F_CHANNELS) + i * 2, !isOutput, name + "-" + (i + 1), ERegValueType.Float32, ERegVisionType.Float);
+                        values.Add(value);
+                        if (!isOutput) { value.IsFixable = true; fixable_registers.Add(value); }
+                    }
                 for (int i = 0; i < count; i++)
                 {
                     TRegister_Parent chs = AddBits(status, (left ? DEF1_CH_F_STATUS : DEF2_CH_F_STATUS) + i, true, 3,
@@ -334,8 +338,6 @@ namespace BelriZa.Core.Model.Devices.S300
                         k.Value = 1f;
                         (left ? gates_sl : gates_sr).Add(k);
                         (left ? offsets_sl : offsets_sr).Add(b);
-                        fixable_registers.Add(k);
-                        fixable_registers.Add(b);
                     }
                 }
                 #endregion
