@@ -80,12 +80,16 @@ namespace BelriZa.Core.View.Constructor
             spPowers.Children.Insert(Math.Max(index, first), power);
         }
 
-        private VModul AddModul(ModulTypes type, int din_index, int index)
+        private VModul AddModul(ModulTypes type, int din_index, int index, int active_count = -1)
         {
             VModul modul = new VModul(this, type);
+            if (active_count >= 0) modul.CurActiveCount = active_count;
             VDIN din = (din_index >= 0 && din_index < spDINs.Children.Count) ? spDINs.Children[din_index] as VDIN : null;
             if (din == null || !din.CanAddModul(modul))
+            {
                 din = Dins.FirstOrDefault(d => d.CanAddModul(modul)) ?? AddDin();
+                index = -1;
+            }
             modul.OnSelection += Item_OnSelection;
             modul.OnDelete += Item_OnDelete;
             din.InsertModul(modul, index);
@@ -150,9 +154,7 @@ namespace BelriZa.Core.View.Constructor
         public void CopyModul(VModul modul, int din_index, int index)
         {
             Set_DragOver(null, true);
-            AddModul(modul.type, din_index, index).CurActiveCount = modul.CurActiveCount;
-            CheckDins();
-            CheckPowers();
+            AddModul(modul.type, din_index, index, modul.CurActiveCount);
         }
 
         public void DroppedModul(VModul modul, int din_index, int index)
@@ -202,6 +204,7 @@ namespace BelriZa.Core.View.Constructor
         public void Unlocked(VPower power, VPower.LockDirections direction)
         {
             var locked = GetLockedPowers(direction);
+            MovePower(power, locked.Count, direction);
             if (direction == VPower.LockDirections.BOTTOM) locked.Reverse();
             for (int i = 0; i < locked.Count; i++) locked[i].LOCKED_POWER_INDEX = i;
         }

@@ -69,6 +69,7 @@ namespace BelriZa.Core.View.Constructor
         public void Unlocked(VModul modul, VModul.LockDirections direction)
         {
             var locked = GetLockedModuls(direction);
+            MoveModul(modul, locked.Count, direction);
             if (direction == VModul.LockDirections.RIGHT) locked.Reverse();
             for (int i = 0; i < locked.Count; i++) locked[i].LOCKED_MODUL_INDEX = i;
         }
@@ -104,6 +105,7 @@ namespace BelriZa.Core.View.Constructor
                 length += modul.ModulLength;
                 modul.IsAlert = length > DinWidth;
                 modul.UpdateLength();
+                modul.Check();
             }
             if (owner != null && owner.spDINs.Children.Contains(this)) owner.CheckDins();
         }
