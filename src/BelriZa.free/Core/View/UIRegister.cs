@@ -369,7 +369,7 @@ namespace BelriZa.Core.View
                                         switch (register.ValueType)
                                         {
                                             case ERegValueType.UInt64:
-                                                _presenter.Text = Convert.ToUInt32(register.Value).ToString("X10");
+                                                _presenter.Text = Convert.ToUInt64(register.Value).ToString("X10");
                                                 _presenter.TextChanged += new TextChangedEventHandler(tbValue_TextChanged_hex5);
                                                 register.OnValueChanged += new RegisterValueChangedDelegate(register_OnValueChanged_hex5);
                                                 break;
@@ -1006,7 +1006,7 @@ namespace BelriZa.Core.View
                 String[] vs = (sender as TextBox).Text.Split(new Char[] { '.' });
                 byte[] bv = new byte[vs.Length];
                 for (int i = 0; i < bv.Length; i++)
-                    bv[bv.Length - i - 1] = Convert.ToByte(vs[i]);
+                    bv[i] = Convert.ToByte(vs[i]);
                 register.SetValue(bv);
 
                 (sender as TextBox).Background = colors.Block_Background_moded;
@@ -1304,10 +1304,10 @@ namespace BelriZa.Core.View
                 switch (register.ValueType)
                 {
                     case ERegValueType.Bool:
-                        ob = BitConverter.ToBoolean(ba, 0);
+                        ob = BitConverter.ToBoolean(ba, 1);
                         break;
                     case ERegValueType.UInt8:
-                        ob = ba[0];
+                        ob = ba[1];
                         break;
                     case ERegValueType.Int16:
                         ob = BitConverter.ToInt16(ba, 0);
