@@ -60,6 +60,26 @@ namespace SolviRex.Tests
         }
 
         [Fact]
+        public void Start_OverTcpConnectsTimeAfterTimeButNeverToAnAbsentDevice()
+        {
+            Settings.Interface = Settings.Interfaces.Ethernet;
+            Settings.TCP_IP = "127.0.0.1";
+            using (var device = new ModbusDevice())
+            {
+                Settings.TCP_Port = device.StartTcp();
+                var tester = new Tester(0);
+                for (int i = 0; i < 12; i++)
+                {
+                    Assert.True(tester.Start(true, false), "start " + (i + 1));
+                    tester.Stop(false);
+                }
+            }
+            var absent = new Tester(0);
+            Assert.False(absent.Start(true, false));
+            Assert.False(absent.Start(true, false));
+        }
+
+        [Fact]
         public void Settings_AreSavedAndReadBack()
         {
             string file = new FileInfo(typeof(Settings).Assembly.Location).DirectoryName + "\\" + Settings.SettingsFile;

@@ -481,6 +481,7 @@ namespace BelriZa.Core.Model.Devices.Base
                         }
 						if(UnStarted!=null)
                         {
+                            is_finaly_closed = true;
                             UnStarted(this, new Exception("Подключение не удалось."));
                             return false;
                         }
@@ -502,6 +503,7 @@ namespace BelriZa.Core.Model.Devices.Base
                     onStart(this);
                         if(showEvents)
 					 is_have_stop_event = false;
+					reconnecting_current = 0;
 					return true;
 				}
 			}
