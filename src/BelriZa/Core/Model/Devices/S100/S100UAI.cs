@@ -191,7 +191,7 @@ namespace BelriZa.Core.Model.Devices.S100
             (page as TPage).NeedRead += Page_NeedRead;
             (page as TPage).NeedWrite += Page_NeedWrite_config;
             TRegister_Parent parentINTERFACE_1;
-            page.Registers.Add(45000, parentINTERFACE_1 = new TRegister_Parent(page, 16390));/*Регистр "Modbus адрес"*/
+            page.Registers.Add(45000, parentINTERFACE_1 = new TRegister_Parent(page, 45000));/*Регистр "Modbus адрес"*/
             parentINTERFACE_1
                 .AddChild(new TRegister_Child(page, parentINTERFACE_1, 0, 8, false, "Modbus адрес", ERegValueType.UInt8, (Byte)1, ERegVisionType.Numeric));
             page.Registers.Add(45001, new TRegister_Simply(page, 45001, false, "Скорость", ERegValueType.UInt16, (ushort)0x480, ERegVisionType.ComboBox).AddComboBoxValue(new ComboBoxValue("2400", (uint)24)).AddComboBoxValue(new ComboBoxValue("4800", (uint)48)).AddComboBoxValue(new ComboBoxValue("9600", (uint)96)).AddComboBoxValue(new ComboBoxValue("14400", (uint)144)).AddComboBoxValue(new ComboBoxValue("19200", (uint)192)).AddComboBoxValue(new ComboBoxValue("38400", (uint)384)).AddComboBoxValue(new ComboBoxValue("57600", (uint)576)).AddComboBoxValue(new ComboBoxValue("115200", (uint)1152)).AddComboBoxValue(new ComboBoxValue("230400", (uint)2304)) as TRegister_Simply);/*Регистр "Скорость"*/
