@@ -272,7 +272,7 @@ namespace BelriZa.Core.Model.Devices.S100
             page.NeedRead += Page_NeedRead;
             page.NeedWrite += Page_NeedWrite_config;
 
-            parent = new TRegister_Parent(page, 16390);
+            parent = new TRegister_Parent(page, 45000);
             page.Registers.Add(45000, parent.AddChild(new TRegister_Child(page, parent, 0, 8, false, "Modbus адрес", ERegValueType.UInt8, (byte)1, ERegVisionType.Numeric)));
 
             page.Registers.Add(45001, new TRegister_Simply(page, 45001, false, "Скорость", ERegValueType.UInt16, (ushort)1152, ERegVisionType.ComboBox)
@@ -587,7 +587,7 @@ namespace BelriZa.Core.Model.Devices.S100
             if (buf == null)
                 return false;
 
-            if (regs1.Contains(45034u))
+            if (regs1.Contains(45010u))
             {
                 if (sPack.isWrite)
                     Pages[CONST_PAGEINDEX_CHANNELS].CallWrited();
@@ -603,7 +603,7 @@ namespace BelriZa.Core.Model.Devices.S100
                     Pages[CONST_PAGEINDEX_INTERFACE].CallReaded();
             }
 
-            if (regs1.Contains(30019u))
+            if (regs1.Contains(40000u))
             {
                 if (sPack.isWrite)
                     Pages[CONST_PAGEINDEX_INPUTS].CallWrited();
