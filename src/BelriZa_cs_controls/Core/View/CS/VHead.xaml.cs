@@ -349,6 +349,7 @@ namespace BelriZa.Core.View.CS
 
         private void btn_Calibr_Click(object sender, System.Windows.RoutedEventArgs e)
         {
+            if (isCalibrating) return;
             isCalibrating = true;
 
             device.IsTaskCircler = false;
