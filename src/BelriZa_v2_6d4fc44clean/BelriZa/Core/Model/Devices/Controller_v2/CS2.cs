@@ -241,7 +241,7 @@ namespace BelriZa.Core.Model.Devices {
                 .AddComboBoxValue(new ComboBoxValue("Термосопротивление(4-проводное) Pt50(385)", (ushort)0x004B))
                 .AddComboBoxValue(new ComboBoxValue("Термосопротивление(4-проводное) Pt100(385)", (ushort)0x008B))
                 .AddComboBoxValue(new ComboBoxValue("Термосопротивление(4-проводное) 50П(391)", (ushort)0x00CB))
-                .AddComboBoxValue(new ComboBoxValue("Термосопротивление(4-проводное) 100П(391)", (ushort)0x0041))
+                .AddComboBoxValue(new ComboBoxValue("Термосопротивление(4-проводное) 100П(391)", (ushort)0x010B))
                 .AddComboBoxValue(new ComboBoxValue("Термосопротивление(4-проводное) 46П(391)", (ushort)0x014B))
                 .AddComboBoxValue(new ComboBoxValue("Термосопротивление(4-проводное) 50М(426)", (ushort)0x018B))
                 .AddComboBoxValue(new ComboBoxValue("Термосопротивление(4-проводное) 100М(426)", (ushort)0x01CB))
