@@ -102,23 +102,36 @@ namespace BelriZa.Core.Model.Devices.S300
             {
                 while (IsTaskCircler)
                 {
+                    try
+                    {
                     Thread.Sleep(Settings_Interval);
                     if (IsTaskCircler && QueueCount == 0 //если не прервался и не отключен и есть место
                         )
                     {
-                        foreach (Int32 index in periodic_reader_indexes)
+                        Int32[] readers;
+                        lock (periodic_reader_indexes)
+                            readers = periodic_reader_indexes.ToArray();
+                        foreach (Int32 index in readers)
                             Pages[index].Read();
                         var i = Pages.IndexOf(CurrentPage);
                         if (IsCalibrating)
                             if (debug_page_index != null)
                                 Pages[(int)debug_page_index].Read();
-                        if (!periodic_reader_indexes.Contains(i))
+                        if (!readers.Contains(i))
                             if (!periodic_calibrdenice_indexes.Contains(i))
                                 if (!IsCalibrating)
                                 {
                                     if (CurrentPage != null)
                                         CurrentPage.Read();
                                 }
+                    }
+                    }
+                    catch (ThreadAbortException)
+                    {
+                        throw;
+                    }
+                    catch
+                    {
                     }
                 }
             }
@@ -377,11 +390,13 @@ namespace BelriZa.Core.Model.Devices.S300
                 if(isCalibrating)
                 {
                     IsTaskCircler = true;
+                    lock (periodic_reader_indexes)
                     foreach (Int32 index in periodic_calibrdenice_indexes)
                         periodic_reader_indexes.Remove(index);
                 }
                 else
                 {
+                    lock (periodic_reader_indexes)
                     foreach (Int32 index in periodic_calibrdenice_indexes)
                         periodic_reader_indexes.Add(index);
                 }
