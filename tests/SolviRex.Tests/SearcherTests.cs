@@ -90,16 +90,23 @@ namespace SolviRex.Tests
                     Settings.PortName = dir + "/a";
                     Settings.Addres = 1;
                     Settings.TimeOut = 100;
-                    var found = new List<(byte, Searcher.ModulTypes)>();
-                    var both = new ManualResetEventSlim();
-                    var searcher = new Searcher(Settings.Addres);
-                    searcher.OnDeviceFound += (s, address, type) => { lock (found) { found.Add((address, type)); if (found.Count == 2) both.Set(); } };
-                    Assert.True(searcher.Start(false, true));
-                    searcher.SetCountReplaces(1);
-                    searcher.CurrentPage.Read();
-                    Assert.True(both.Wait(10000), "the RS-485 scan found nothing");
-                    searcher.Stop(false);
-                    Assert.Equal(new[] { ((byte)1, Searcher.ModulTypes.CS1), ((byte)1, Searcher.ModulTypes.S100UAI) }, found);
+                    Func<List<(byte, Searcher.ModulTypes)>> scan = () =>
+                    {
+                        var found = new List<(byte, Searcher.ModulTypes)>();
+                        var both = new ManualResetEventSlim();
+                        var searcher = new Searcher(Settings.Addres);
+                        searcher.OnDeviceFound += (s, address, type) => { lock (found) { found.Add((address, type)); if (found.Count == 2) both.Set(); } };
+                        Assert.True(searcher.Start(false, true));
+                        searcher.SetCountReplaces(1);
+                        searcher.CurrentPage.Read();
+                        Assert.True(both.Wait(10000), "the RS-485 scan found nothing");
+                        searcher.Stop(false);
+                        return found;
+                    };
+                    Assert.Equal(new[] { ((byte)1, Searcher.ModulTypes.CS1), ((byte)1, Searcher.ModulTypes.S100UAI) }, scan());
+
+                    device.Address = 2;   // both requests go to address 2; the scan moves on only when both are answered
+                    Assert.Equal(new[] { ((byte)2, Searcher.ModulTypes.CS1), ((byte)2, Searcher.ModulTypes.S100UAI) }, scan());
                 }
             }
             finally

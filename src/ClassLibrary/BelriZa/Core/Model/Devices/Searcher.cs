@@ -1311,7 +1311,7 @@ namespace BelriZa.Core.Model.Devices
                     flg = true;                    
                 }
             }
-            if(flg)
+            if (QueueCount == 0)
                 ReadNextAddress();
             return true;
         }
