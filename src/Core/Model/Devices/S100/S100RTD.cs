@@ -235,7 +235,7 @@ namespace BelriZa.Core.Model.Devices.S100 {
             p3.NeedWrite += Page_NeedWrite_config;
             pages.Add(p3);
 
-            TRegister_Parent t_Modbus_addres = new TRegister_Parent(p3, 16390);
+            TRegister_Parent t_Modbus_addres = new TRegister_Parent(p3, 45000);
             p3.Registers.Add(45000, t_Modbus_addres
                 .AddChild(new TRegister_Child(p3, t_Modbus_addres, 0, 8, false, "Modbus адрес", ERegValueType.UInt8, 1, ERegVisionType.Numeric)));
 
