@@ -394,7 +394,8 @@ namespace BelriZa.Core.Model.Devices.Base
           }
           catch (System.IO.IOException)
           {
-            continue;
+            Disconnected();
+            return;
           }
           catch (ThreadAbortException)
           {
@@ -611,7 +612,7 @@ namespace BelriZa.Core.Model.Devices.Base
       {
         //Отсюда будет когда выдернут коннектор и SendNext будетт неактивным.
 
-        TrySendNext();
+        isSending = false;
       }
     }
 
@@ -745,11 +746,11 @@ namespace BelriZa.Core.Model.Devices.Base
       try
       {
         answerexist = false;
-        is_finaly_closed = false;
         initialize();
         sBuffer.Clear();
 
         Port.Open();
+        is_finaly_closed = false;
 
 
         tdRead = new Thread(Read);
