@@ -300,8 +300,8 @@ namespace BelriZa.Core.Model.Devices.S300
                             0x06,
                             0x00,
                             DEF_CONFIRM,
-                            (byte)(((int)WriteType.WRITE) >> 8),
-                            (byte)(((int)WriteType.WRITE) & 0xFF)
+                            (byte)(((int)WriteType.CALIBR) >> 8),
+                            (byte)(((int)WriteType.CALIBR) & 0xFF)
                         });
 
                 AddPackToList(package);
