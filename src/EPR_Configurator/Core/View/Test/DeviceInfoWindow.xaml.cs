@@ -251,20 +251,30 @@ namespace BelriZa.Core.View.Test
 
         private void Apply()
         {
+            byte address = Convert.ToByte(this.tbAddres.Text);
+            DeviceInfo.Modes mode = (DeviceInfo.Modes)this.cb_mode.SelectedItem;
+            DeviceInfo.Orders order = (DeviceInfo.Orders)this.cb_order.SelectedItem;
+            bool isWriteable = (bool)this.cb_iswriteable.SelectedItem;
+            ushort noneOffset = Convert.ToUInt16(this.tb_none_offset.Text);
+            ushort noneCount = Convert.ToUInt16(this.tb_none_count.Text);
+            DeviceInfo.Writeables discrWriteable = (DeviceInfo.Writeables)cb_discr_writeable.SelectedItem;
+            ushort discrOffset = Convert.ToUInt16(this.tb_discr_offset.Text);
+            bool discrValue = (bool)cb_discr_value.SelectedItem;
+
             Info.Description = this.tbDescr.Text;
 
-            Info.Address = Convert.ToByte(this.tbAddres.Text);
-            Info.Mode = (DeviceInfo.Modes)this.cb_mode.SelectedItem;
-            Info.Order = (DeviceInfo.Orders)this.cb_order.SelectedItem; 
-            Info.IsWriteable = (bool)this.cb_iswriteable.SelectedItem;
-            Info.None_Offset = Convert.ToUInt16(this.tb_none_offset.Text);
-            Info.None_Count = Convert.ToUInt16(this.tb_none_count.Text);
+            Info.Address = address;
+            Info.Mode = mode;
+            Info.Order = order; 
+            Info.IsWriteable = isWriteable;
+            Info.None_Offset = noneOffset;
+            Info.None_Count = noneCount;
 
-            Info.Discrete_Writeable = (DeviceInfo.Writeables)cb_discr_writeable.SelectedItem;
+            Info.Discrete_Writeable = discrWriteable;
             if (Info.Mode == DeviceInfo.Modes.Discrete && Info.Discrete_Writeable == DeviceInfo.Writeables.Write)
                 Info.IsWriteable = true;
-            Info.Discrete_Offset = Convert.ToUInt16(this.tb_discr_offset.Text);
-            Info.Discrete_Value = (bool)cb_discr_value.SelectedItem;
+            Info.Discrete_Offset = discrOffset;
+            Info.Discrete_Value = discrValue;
         }
 
         private void btnOk_Click(object sender, RoutedEventArgs e)
