@@ -76,10 +76,10 @@ namespace BelriZa.Core
                     return "°R";
                 case 035: //, K, K, user, "Kelvin †"
                     return "K";
-                case 036: //, l/min, l/min, standard, "Litres per minute"
-                    return "l/min";
-                case 037: //, m³/h, m³/h, user, "Cubic metres per hour"
-                    return "m³/h";
+                case 036: //, mV, mV, standard, "Millivolts"
+                    return "mV";
+                case 037: //, Ω, ohm, standard, "Ohms"
+                    return "Ω";
                 case 038: //, Hz, Hz, standard, "Hertz"
                     return "Hz";
                 case 040: //, gal, m³, user, "US gallons"
