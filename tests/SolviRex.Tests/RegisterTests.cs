@@ -50,6 +50,14 @@ namespace SolviRex.Tests
             byte[] wire = System.BitConverter.GetBytes(12.5f);   // low word first, each word big-endian on the wire
             value.SetValue(new byte[] { wire[1], wire[0], wire[3], wire[2] });
             Assert.Equal(12.5f, value.Value);
+            value.IsFixable = true;                          // S300 fixed readings: fixed after a single reading, it shows that reading
+            value.SetValue(new byte[] { wire[1], wire[0], wire[3], wire[2] });
+            value.IsFixed = true;
+            for (int i = 0; i < 20; i++)
+            {
+                value.SetValue(new byte[4]);
+                Assert.Equal(12.5f, value.Value);
+            }
             number.SetValue(new byte[] { 0x5B, 0xA0, 0x00, 0x01 });
             Assert.Equal(0x00015BA0u, number.Value);
         }

@@ -285,19 +285,20 @@ namespace BelriZa.Core.Model
             }
             set
             {
-                if (ValueType == ERegValueType.Float32) { isFixable = value; fixable_values = new float[10]; }
+                if (ValueType == ERegValueType.Float32) { isFixable = value; fixable_values = new float[10]; correte = 0; collected = 0; }
                 else { isFixable = false; fixable_values = null; }
             }
         }
         private float fixedValue = 0;
         private int correte = 0;
+        private int collected = 0;
         private float[] fixable_values = null;
         public void SetValue(byte[] _buffer)
         {
             if (IsFixed)
             {
                 int c = random.Next(0, 10);
-                this.Value = fixable_values[c]; OnValueReaded?.Invoke(this, Value);
+                this.Value = c < collected ? fixable_values[c] : fixedValue; OnValueReaded?.Invoke(this, Value);
                 return;
             }
             byte[] buffer = null;
@@ -363,6 +364,7 @@ namespace BelriZa.Core.Model
                         {
                             fixable_values[correte] = (float)this.Value;
                             correte++; if (correte >= 10) correte = 0;
+                            if (collected < 10) collected++;
                         }
                         OnValueReaded?.Invoke(this, Value); break;
                     }
