@@ -842,7 +842,7 @@ namespace BelriZa.Core.Model.Devices.S300
                 //Переменная обозначающая единицу измерения
                 string measure = "";
 
-                if (val == 20) measure = ", Ом";
+                if (val == 15 || val == 16) measure = ", Ом";
                 else measure = ", \x00B0" + "C";
 
                 regvalues_sl[(int)iChannel].Header = "RTD" + "-" + (iChannel + 1).ToString() + measure;
@@ -872,7 +872,7 @@ namespace BelriZa.Core.Model.Devices.S300
                 //Переменная обозначающая единицу измерения
                 string measure = "";
 
-                if (val == 20) measure = ", Ом";
+                if (val == 15 || val == 16) measure = ", Ом";
                 else measure = ", \x00B0" + "C";
 
                 regvalues_sr[(int)iChannel].Header = "RTD" + "-" + (iChannel + 1).ToString() + measure;
