@@ -67,7 +67,7 @@ namespace BelriZa.Core.Model.Devices.S100
             page666.NeedWrite += WritePage_config;
             Pages.Add(page666);
 
-            var r_A = new TRegister_Parent(page666, 0x4006);
+            var r_A = new TRegister_Parent(page666, 0xAFC8);
             var r_B = new TRegister_Simply(page666, 0xAFC9, false, "Скорость", ERegValueType.UInt16, (ushort)1152, ERegVisionType.ComboBox).AddComboBoxValue(new ComboBoxValue("2400", (uint)24)).AddComboBoxValue(new ComboBoxValue("4800", (uint)48)).AddComboBoxValue(new ComboBoxValue("9600", (uint)96)).AddComboBoxValue(new ComboBoxValue("14400", (uint)144)).AddComboBoxValue(new ComboBoxValue("19200", (uint)192)).AddComboBoxValue(new ComboBoxValue("38400", (uint)384)).AddComboBoxValue(new ComboBoxValue("57600", (uint)576)).AddComboBoxValue(new ComboBoxValue("115200", (uint)1152)).AddComboBoxValue(new ComboBoxValue("230400", (uint)2304)) as TRegister_Simply;
             var r_C = new TRegister_Simply(page666, 0xAFCA, false, "Четность", ERegValueType.UInt16, (ushort)0x0000, ERegVisionType.ComboBox).AddComboBoxValue(new ComboBoxValue("нет", (uint)0)).AddComboBoxValue(new ComboBoxValue("even", (uint)1)).AddComboBoxValue(new ComboBoxValue("odd", (uint)2)) as TRegister_Simply;
             var r_D = new TRegister_Simply(page666, 0xAFCB, false, "Количество стоп-бит", ERegValueType.UInt16, (ushort)1, ERegVisionType.ComboBox).AddComboBoxValue(new ComboBoxValue("1", (uint)1)).AddComboBoxValue(new ComboBoxValue("2", (uint)2)) as TRegister_Simply;
