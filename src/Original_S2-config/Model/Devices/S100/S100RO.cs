@@ -233,7 +233,7 @@ namespace BelriZa.Core.Model.Devices.S100
             page_interface_config.NeedRead += Page_NeedRead;
             page_interface_config.NeedWrite += Page_NeedWrite_config;
             pages.Add(page_interface_config);
-            TRegister_Parent rp_io_port = new TRegister_Parent(page_interface_config, (ushort)0x4006);
+            TRegister_Parent rp_io_port = new TRegister_Parent(page_interface_config, (ushort)45000);
             page_interface_config.Registers.Add(45000, rp_io_port.AddChild
                 (new TRegister_Child(page_interface_config, rp_io_port, 0, 8, false, "Modbus адрес", ERegValueType.UInt8, (byte)1, ERegVisionType.Numeric)));
             page_interface_config.Registers.Add(45001, new TRegister_Simply(page_interface_config, 45001, false, "Скорость", ERegValueType.UInt16, (ushort)1152, ERegVisionType.ComboBox)
@@ -565,7 +565,7 @@ namespace BelriZa.Core.Model.Devices.S100
                 byte[] regs_buffer = sPack.isWrite ? sPack.GetRegsBuffer() : rPack.GetRegsBuffer();
                 if (regs_buffer == null) return false;
 
-                if (regs_address.Contains(45010u))
+                if (regs_address.Contains(45026u))
                     if (sPack.isWrite)
                         Pages[4].CallWrited();
                     else Pages[4].CallReaded();
