@@ -142,19 +142,19 @@ namespace BelriZa.Core.Model.Devices.Base
 
     public void Add(Pack pack)
     {
-      waitingPacks.Add(pack);
+      lock (this) waitingPacks.Add(pack);
       if (OnQueueChanged != null) OnQueueChanged(this);
     }
 
     public void Insert(int index, Pack pack)
     {
-      waitingPacks.Insert(index, pack);
+      lock (this) waitingPacks.Insert(index, pack);
       if (OnQueueChanged != null) OnQueueChanged(this);
     }
 
     public void Clear()
     {
-      waitingPacks.Clear();
+      lock (this) waitingPacks.Clear();
       if (OnQueueChanged != null) OnQueueChanged(this);
     }
 
@@ -174,7 +174,7 @@ namespace BelriZa.Core.Model.Devices.Base
       changeSendedPack(pack as Pack);
       try
       {
-        waitingPacks.RemoveAt(0);
+        lock (this) waitingPacks.RemoveAt(0);
         if (OnQueueChanged != null) OnQueueChanged(this);
       }
       catch 
