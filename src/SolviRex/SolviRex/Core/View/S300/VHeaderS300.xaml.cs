@@ -378,7 +378,7 @@ namespace BelriZa.Core.View.S300
             String currentnamestring2 = null;
             UInt16 temp_value = _value;
             current_namevalue = temp_value;
-            if (((temp_value) >> 8) == 0x0030) family_correct = true;
+            family_correct = (((temp_value) >> 8) == 0x0030);
             if (temp_value == default_namevalue)
             {
                 isCorrectSlots1 = true;
