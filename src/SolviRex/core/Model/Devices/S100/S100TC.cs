@@ -247,7 +247,7 @@ namespace BelriZa.Core.Model.Devices.S100
             page.NeedRead += new PageReadDelegate(Page_NeedRead);
             page.NeedWrite += new PageWriteDelegate(Page_NeedWrite_config);
             pages.Add(page);
-            TRegister_Parent _parent5 = new TRegister_Parent(page, 16390); // для адреса
+            TRegister_Parent _parent5 = new TRegister_Parent(page, 45000); // для адреса
             page.Registers.Add(45000, _parent5
                 .AddChild(new TRegister_Child(page, _parent5, 0, 8, false, "Modbus адрес", ERegValueType.UInt8, (byte)1, ERegVisionType.Numeric))
                  );
