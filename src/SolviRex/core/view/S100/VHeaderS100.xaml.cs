@@ -130,9 +130,18 @@ namespace BelriZa.Core.View.S100
         /// </summary>
         public void Dispose()
         {
-            foreach (IRegisterVision item in channels_discrete.Childs) item.OnValueChanged -= channels_OnValueChanged_discrete;
-            channels_discrete.Page.Device.onStop -= Device_onStop;
-            channels_discrete.Page.Device.onStart -= Device_onStart;
+            if (channels_discrete != null)
+            {
+                foreach (IRegisterVision item in channels_discrete.Childs) item.OnValueChanged -= channels_OnValueChanged_discrete;
+                channels_discrete.Page.Device.onStop -= Device_onStop;
+                channels_discrete.Page.Device.onStart -= Device_onStart;
+            }
+            else if (channels_analog != null)
+            {
+                foreach (TRegister_Simply item in channels_analog) if (item != null) item.OnValueChanged -= channels_OnValueChanged_analog;
+                channels_analog[0].Page.Device.onStop -= Device_onStop;
+                channels_analog[0].Page.Device.onStart -= Device_onStart;
+            }
         }
         private void Device_onStart(object sender)
         {
