@@ -89,7 +89,7 @@ namespace BelriZa.Core.Model.Devices.S100
             Page_reg.NeedRead += Page_NeedRead;
             Page_reg.NeedWrite += Page_NeedWrite_config;
             pages.Add(Page_reg);
-            TRegister_Parent _TRegister_Parent_45000 = new TRegister_Parent(Page_reg, 16390);
+            TRegister_Parent _TRegister_Parent_45000 = new TRegister_Parent(Page_reg, 45000);
             Page_reg.Registers.Add(45000, _TRegister_Parent_45000.AddChild(new TRegister_Child(Page_reg, _TRegister_Parent_45000, 0, 8, false, "Modbus адрес", ERegValueType.UInt8, (byte)1, ERegVisionType.Numeric)));
             Page_reg.Registers.Add(45001, new TRegister_Simply(Page_reg, 45001, false, "Скорость", ERegValueType.UInt16, (UInt16)0x480, ERegVisionType.ComboBox).AddComboBoxValue(new ComboBoxValue("2400", (UInt32)0x18)).AddComboBoxValue(new ComboBoxValue("4800", (UInt32)0x30)).AddComboBoxValue(new ComboBoxValue("9600", (UInt32)0x60)).AddComboBoxValue(new ComboBoxValue("14400", (UInt32)0x90)).AddComboBoxValue(new ComboBoxValue("19200", (UInt32)0xC0)).AddComboBoxValue(new ComboBoxValue("38400", (UInt32)0x180)).AddComboBoxValue(new ComboBoxValue("57600", (UInt32)0x240)).AddComboBoxValue(new ComboBoxValue("115200", (UInt32)0x480)).AddComboBoxValue(new ComboBoxValue("230400", (UInt32)0x900)) as TRegister_Simply);
             Page_reg.Registers.Add(45002, new TRegister_Simply(Page_reg, 45002, false, "Четность", ERegValueType.UInt16, (UInt16)0x00, ERegVisionType.ComboBox).AddComboBoxValue(new ComboBoxValue("нет", (UInt32)0x000)).AddComboBoxValue(new ComboBoxValue("even", (UInt32)0x001)).AddComboBoxValue(new ComboBoxValue("odd", (UInt32)0x002)) as TRegister_Simply);
