@@ -342,7 +342,7 @@ namespace BelriZa.Core.Model.Devices.S100
             page4.NeedRead += Page_NeedRead;
             page4.NeedWrite += Page_NeedWrite_config;
             pages.Add(page4);
-            TRegister_Parent settingParent = new TRegister_Parent(page4, 16390);
+            TRegister_Parent settingParent = new TRegister_Parent(page4, 45000);
 
             page4.Registers.Add(45000, settingParent
                         .AddChild(new TRegister_Child(page4, settingParent, 0, 8, false, "Modbus адрес", ERegValueType.UInt8, (byte)0x1, ERegVisionType.Numeric)));
