@@ -133,8 +133,8 @@ namespace BelriZa.Core.View.S300 {
                         channel_index = sl_Items.Count + sr_Items.Count - 1;
                         Write_AO(channel_index, channel_step == 0);
                         btnNext.Content = "Далее";
-                        btnNext.IsEnabled = false;
-                        btnBack.IsEnabled = false;
+                        btnNext.IsEnabled = true;
+                        btnBack.IsEnabled = true;
                     }
                     UpdateItems(); break;
 
@@ -156,9 +156,9 @@ namespace BelriZa.Core.View.S300 {
                         btnBack.IsEnabled = true;
                     } else if (channel_step == 2) {
                         channel_step = 1;
-                        Write_AO(channel_index, channel_step == 0);
 
                         channel_index = GetPrevChannel(sl_Items.Count + sr_Items.Count);
+                        Write_AO(channel_index, channel_step == 0);
                         foreach (CalibrElement element in sl_Items)
                             element.IsForceError = false;
                         foreach (CalibrElement element in sr_Items)
@@ -180,6 +180,8 @@ namespace BelriZa.Core.View.S300 {
                             channel_step = 1;
                             channel_index = 0;
                             Write_AO(channel_index, channel_step == 0);
+                        } else {
+                            Write_AO(channel_index, channel_step == 0);
                         }
                         btnNext.IsEnabled = true;
                         btnBack.IsEnabled = true;
@@ -189,6 +191,8 @@ namespace BelriZa.Core.View.S300 {
                             channel_step = 2;
                             channel_index = -1;
                             btnNext.Content = "Записать";
+                        } else {
+                            Write_AO(channel_index, channel_step == 0);
                         }
                         btnNext.IsEnabled = true;
                         btnBack.IsEnabled = true;
@@ -905,7 +909,7 @@ namespace BelriZa.Core.View.S300 {
                         for (uint i = 0; i < 8; i++) {
                             oldtypes_sr.Add(Convert.ToUInt16((device.Pages[pageindex_sr].Registers[type_f_sr + i] as IRegisterVision).Value));
                             minimal_in_sr.Add(100.0f);
-                            maximal_in_sr.Add(1000.0f);
+                            maximal_in_sr.Add(2000.0f);
                             to_inverse_sr.Add(false);
                         }
                         for (uint i = 0; i < 8; i++) {
@@ -1333,7 +1337,7 @@ namespace BelriZa.Core.View.S300 {
                     case S300.SLOTTYPE.AOh: count = 0; break;
                 }
 
-                if (count > 0) {
+                if (count > 0 && !iserror_sl) {
                     for (uint i = 0; i < count; i++)
                         (device.Pages[pageindex_sl].Registers[type_f_sl + i] as IRegisterVision).Value = oldtypes_sl[(int)i];
                     device.Pages[pageindex_sl].Write();
@@ -1349,7 +1353,7 @@ namespace BelriZa.Core.View.S300 {
                     case S300.SLOTTYPE.AOh: count = 0; break;
                 }
 
-                if (count > 0) {
+                if (count > 0 && !iserror_sr) {
                     for (uint i = 0; i < count; i++)
                         (device.Pages[pageindex_sr].Registers[type_f_sr + i] as IRegisterVision).Value = oldtypes_sr[(int)i];
                     device.Pages[pageindex_sr].Write();
