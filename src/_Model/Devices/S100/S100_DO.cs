@@ -810,7 +810,7 @@ namespace BelriZa.Core.Model.Devices.S100
             if (mRegBuffer == null)
                 return false;
 
-            if (mRegNums.Contains(45010u))
+            if (mRegNums.Contains(45026u))
                 if (sPack.isWrite)
                     Pages[CONST_PAGEINDEX_CHANNELS].CallWrited();
                 else
