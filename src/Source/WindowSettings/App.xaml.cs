@@ -12,7 +12,7 @@ namespace BelriZa
     /// </summary>
     public partial class App : Application
     {
-        public static string ValidSeparator = ",";
+        public static string ValidSeparator = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
         public static string WrongSeparator = ".";
         void Application_Startup(object sender, StartupEventArgs e)
         {
