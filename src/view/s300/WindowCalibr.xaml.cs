@@ -118,12 +118,16 @@ namespace BelriZa.Core.View.S300 {
                         if (channel_index == -1) {
                             btnBack.IsEnabled = false;
                             cbMode.IsEnabled = true;
+                        } else {
+                            Write_AO(channel_index, channel_step == 0);
                         }
                     } else if (channel_step == 1) {
                         channel_index = GetPrevChannel(channel_index);
                         if (channel_index == -1) {
                             channel_step = 0;
                             channel_index = sl_Items.Count + sr_Items.Count - 1;
+                            Write_AO(channel_index, channel_step == 0);
+                        } else {
                             Write_AO(channel_index, channel_step == 0);
                         }
                         btnNext.IsEnabled = true;
