@@ -40,43 +40,43 @@ namespace BelriZa.Core.Model.Devices.S100
 
            
 
-            TPage page69 = new TPage(this, 3, 16, false, false, "Счетчики");
-            page69.NeedRead += ReadPage;
-            page69.NeedWrite += WritePage;
-            Pages.Add(page69);
-            page69.Registers.Add(0x9C41, new TRegister_Mega(page69, 0x9C41, false, "Счетчик 1", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
-            page69.Registers.Add(0x9C43, new TRegister_Mega(page69, 0x9C43, false, "Счетчик 2", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
-            page69.Registers.Add(0x9C45, new TRegister_Mega(page69, 0x9C45, false, "Счетчик 3", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
-            page69.Registers.Add(0x9C47, new TRegister_Mega(page69, 0x9C47, false, "Счетчик 4", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
-            page69.Registers.Add(0x9C49, new TRegister_Mega(page69, 0x9C49, false, "Счетчик 5", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
-            page69.Registers.Add(0x9C4B, new TRegister_Mega(page69, 0x9C4B, false, "Счетчик 6", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
-            page69.Registers.Add(0x9C4D, new TRegister_Mega(page69, 0x9C4D, false, "Счетчик 7", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
-            page69.Registers.Add(0x9C4F, new TRegister_Mega(page69, 0x9C4F, false, "Счетчик 8", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
-            page69.Registers.Add(0x9C51, new TRegister_Mega(page69, 0x9C51, false, "Счетчик 9", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
-            page69.Registers.Add(0x9C53, new TRegister_Mega(page69, 0x9C53, false, "Счетчик 10", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
-            page69.Registers.Add(0x9C55, new TRegister_Mega(page69, 0x9C55, false, "Счетчик 11", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
-            page69.Registers.Add(0x9C57, new TRegister_Mega(page69, 0x9C57, false, "Счетчик 12", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
-            page69.Registers.Add(0x9C59, new TRegister_Mega(page69, 0x9C59, false, "Счетчик 13", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
-            page69.Registers.Add(0x9C5B, new TRegister_Mega(page69, 0x9C5B, false, "Счетчик 14", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
-            page69.Registers.Add(0x9C5D, new TRegister_Mega(page69, 0x9C5D, false, "Счетчик 15", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
-            page69.Registers.Add(0x9C5F, new TRegister_Mega(page69, 0x9C5F, false, "Счетчик 16", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
+            TPage page4 = new TPage(this, 3, 16, false, false, "Счетчики");
+            page4.NeedRead += ReadPage;
+            page4.NeedWrite += WritePage;
+            Pages.Add(page4);
+            page4.Registers.Add(0x9C41, new TRegister_Mega(page4, 0x9C41, false, "Счетчик 1", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
+            page4.Registers.Add(0x9C43, new TRegister_Mega(page4, 0x9C43, false, "Счетчик 2", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
+            page4.Registers.Add(0x9C45, new TRegister_Mega(page4, 0x9C45, false, "Счетчик 3", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
+            page4.Registers.Add(0x9C47, new TRegister_Mega(page4, 0x9C47, false, "Счетчик 4", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
+            page4.Registers.Add(0x9C49, new TRegister_Mega(page4, 0x9C49, false, "Счетчик 5", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
+            page4.Registers.Add(0x9C4B, new TRegister_Mega(page4, 0x9C4B, false, "Счетчик 6", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
+            page4.Registers.Add(0x9C4D, new TRegister_Mega(page4, 0x9C4D, false, "Счетчик 7", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
+            page4.Registers.Add(0x9C4F, new TRegister_Mega(page4, 0x9C4F, false, "Счетчик 8", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
+            page4.Registers.Add(0x9C51, new TRegister_Mega(page4, 0x9C51, false, "Счетчик 9", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
+            page4.Registers.Add(0x9C53, new TRegister_Mega(page4, 0x9C53, false, "Счетчик 10", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
+            page4.Registers.Add(0x9C55, new TRegister_Mega(page4, 0x9C55, false, "Счетчик 11", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
+            page4.Registers.Add(0x9C57, new TRegister_Mega(page4, 0x9C57, false, "Счетчик 12", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
+            page4.Registers.Add(0x9C59, new TRegister_Mega(page4, 0x9C59, false, "Счетчик 13", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
+            page4.Registers.Add(0x9C5B, new TRegister_Mega(page4, 0x9C5B, false, "Счетчик 14", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
+            page4.Registers.Add(0x9C5D, new TRegister_Mega(page4, 0x9C5D, false, "Счетчик 15", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
+            page4.Registers.Add(0x9C5F, new TRegister_Mega(page4, 0x9C5F, false, "Счетчик 16", ERegValueType.UInt32, (uint)0, ERegVisionType.Numeric));
 
 
-            TPage page666 = new TPage(this, 3, 16, false, false, "Интерфейс");
-            page666.NeedRead += ReadPage;
-            page666.NeedWrite += WritePage_config;
-            Pages.Add(page666);
+            TPage page5 = new TPage(this, 3, 16, false, false, "Интерфейс");
+            page5.NeedRead += ReadPage;
+            page5.NeedWrite += WritePage_config;
+            Pages.Add(page5);
 
-            var r_A = new TRegister_Parent(page666, 0xAFC8);
-            var r_B = new TRegister_Simply(page666, 0xAFC9, false, "Скорость", ERegValueType.UInt16, (ushort)1152, ERegVisionType.ComboBox).AddComboBoxValue(new ComboBoxValue("2400", (uint)24)).AddComboBoxValue(new ComboBoxValue("4800", (uint)48)).AddComboBoxValue(new ComboBoxValue("9600", (uint)96)).AddComboBoxValue(new ComboBoxValue("14400", (uint)144)).AddComboBoxValue(new ComboBoxValue("19200", (uint)192)).AddComboBoxValue(new ComboBoxValue("38400", (uint)384)).AddComboBoxValue(new ComboBoxValue("57600", (uint)576)).AddComboBoxValue(new ComboBoxValue("115200", (uint)1152)).AddComboBoxValue(new ComboBoxValue("230400", (uint)2304)) as TRegister_Simply;
-            var r_C = new TRegister_Simply(page666, 0xAFCA, false, "Четность", ERegValueType.UInt16, (ushort)0x0000, ERegVisionType.ComboBox).AddComboBoxValue(new ComboBoxValue("нет", (uint)0)).AddComboBoxValue(new ComboBoxValue("even", (uint)1)).AddComboBoxValue(new ComboBoxValue("odd", (uint)2)) as TRegister_Simply;
-            var r_D = new TRegister_Simply(page666, 0xAFCB, false, "Количество стоп-бит", ERegValueType.UInt16, (ushort)1, ERegVisionType.ComboBox).AddComboBoxValue(new ComboBoxValue("1", (uint)1)).AddComboBoxValue(new ComboBoxValue("2", (uint)2)) as TRegister_Simply;
-            var r_E = new TRegister_Simply(page666, 0xAFCC, false, "Сетевой таймаут, сек.", ERegValueType.UInt16, (ushort)50, ERegVisionType.Multiplexor){ToolTip = "Отсутствие обращений к модулю больше сетевого таймаута, вызывает включениеиндикатора Er1.\r\nЕсли значение в регистре равно нулю, то указанные действия невыполняются", Multiplexor = 0.1};
-            page666.Registers.Add(0xAFC8, r_A.AddChild(new TRegister_Child(page666, r_A, 0, 8, false, "Modbus адрес", ERegValueType.UInt8, (byte)0x01, ERegVisionType.Numeric)));
-            page666.Registers.Add(0xAFC9, r_B);
-            page666.Registers.Add(0xAFCA, r_C);
-            page666.Registers.Add(0xAFCB, r_D);
-            page666.Registers.Add(0xAFCC, r_E);
+            var r_Address = new TRegister_Parent(page5, 0xAFC8);
+            var r_Speed = new TRegister_Simply(page5, 0xAFC9, false, "Скорость", ERegValueType.UInt16, (ushort)1152, ERegVisionType.ComboBox).AddComboBoxValue(new ComboBoxValue("2400", (uint)24)).AddComboBoxValue(new ComboBoxValue("4800", (uint)48)).AddComboBoxValue(new ComboBoxValue("9600", (uint)96)).AddComboBoxValue(new ComboBoxValue("14400", (uint)144)).AddComboBoxValue(new ComboBoxValue("19200", (uint)192)).AddComboBoxValue(new ComboBoxValue("38400", (uint)384)).AddComboBoxValue(new ComboBoxValue("57600", (uint)576)).AddComboBoxValue(new ComboBoxValue("115200", (uint)1152)).AddComboBoxValue(new ComboBoxValue("230400", (uint)2304)) as TRegister_Simply;
+            var r_Parity = new TRegister_Simply(page5, 0xAFCA, false, "Четность", ERegValueType.UInt16, (ushort)0x0000, ERegVisionType.ComboBox).AddComboBoxValue(new ComboBoxValue("нет", (uint)0)).AddComboBoxValue(new ComboBoxValue("even", (uint)1)).AddComboBoxValue(new ComboBoxValue("odd", (uint)2)) as TRegister_Simply;
+            var r_StopBits = new TRegister_Simply(page5, 0xAFCB, false, "Количество стоп-бит", ERegValueType.UInt16, (ushort)1, ERegVisionType.ComboBox).AddComboBoxValue(new ComboBoxValue("1", (uint)1)).AddComboBoxValue(new ComboBoxValue("2", (uint)2)) as TRegister_Simply;
+            var r_Timeout = new TRegister_Simply(page5, 0xAFCC, false, "Сетевой таймаут, сек.", ERegValueType.UInt16, (ushort)50, ERegVisionType.Multiplexor){ToolTip = "Отсутствие обращений к модулю больше сетевого таймаута, вызывает включениеиндикатора Er1.\r\nЕсли значение в регистре равно нулю, то указанные действия невыполняются", Multiplexor = 0.1};
+            page5.Registers.Add(0xAFC8, r_Address.AddChild(new TRegister_Child(page5, r_Address, 0, 8, false, "Modbus адрес", ERegValueType.UInt8, (byte)0x01, ERegVisionType.Numeric)));
+            page5.Registers.Add(0xAFC9, r_Speed);
+            page5.Registers.Add(0xAFCA, r_Parity);
+            page5.Registers.Add(0xAFCB, r_StopBits);
+            page5.Registers.Add(0xAFCC, r_Timeout);
 
 
             TPage page6 = new TPage(this, 0x03, 0x10, false, false, "Конфигурация");
