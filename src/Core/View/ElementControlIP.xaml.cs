@@ -75,10 +75,10 @@ namespace BelriZa.Core.View
         public UInt64 GetValue()
         {
             UInt64 ip = 0;
-            UInt64 by0 = Convert.ToUInt64(Convert.ToUInt64(Convert.ToByte(tb_ip0.Text)));
-            UInt64 by1 = Convert.ToUInt64(Convert.ToUInt64(Convert.ToByte(tb_ip1.Text)) << 16);
-            UInt64 by2 = Convert.ToUInt64(Convert.ToUInt64(Convert.ToByte(tb_ip2.Text)) << 32);
-            UInt64 by3 = Convert.ToUInt64(Convert.ToUInt64(Convert.ToByte(tb_ip3.Text)) << 48);
+            UInt64 by0 = Convert.ToUInt64(Convert.ToByte(tb_ip0.Text));
+            UInt64 by1 = Convert.ToUInt64(Convert.ToByte(tb_ip1.Text)) << 16;
+            UInt64 by2 = Convert.ToUInt64(Convert.ToByte(tb_ip2.Text)) << 32;
+            UInt64 by3 = Convert.ToUInt64(Convert.ToByte(tb_ip3.Text)) << 48;
 
             ip = by0 + by1 + by2 + by3;
 
