@@ -1046,7 +1046,7 @@ namespace BelriZa.Core.View
         private void tbValue_TextChanged_float(object sender, TextChangedEventArgs e)
         {
             ApplyReadEvents = true;
-            String str = (sender as TextBox).Text.Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
+            String str = (sender as TextBox).Text.Replace(App.WrongSeparator, App.ValidSeparator);
             if (str.EndsWith(",") && (str.ToCharArray().Where(c => c == ',').Count() == 1))
                 return;
             object currentvalue = null;

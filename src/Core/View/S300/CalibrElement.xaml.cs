@@ -122,8 +122,8 @@ namespace BelriZa.Core.View.S300
                     {
                         try
                         {
-                            float current_min = Convert.ToSingle(tb_min_Value.Text.Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator));
-                            float current_max = Convert.ToSingle(tb_max_Value.Text.Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator));
+                            float current_min = Convert.ToSingle(tb_min_Value.Text.Replace(App.WrongSeparator, App.ValidSeparator));
+                            float current_max = Convert.ToSingle(tb_max_Value.Text.Replace(App.WrongSeparator, App.ValidSeparator));
 
                             if (IsInput)
                             {
