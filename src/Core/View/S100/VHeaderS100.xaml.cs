@@ -136,7 +136,7 @@ namespace BelriZa.Core.View.S100
                 channels_discrete.Page.Device.onStop -= Device_onStop;
                 channels_discrete.Page.Device.onStart -= Device_onStart;
             }
-            else if (channels_analog != null)
+            else
             {
                 foreach (TRegister_Simply item in channels_analog) if (item != null) item.OnValueChanged -= channels_OnValueChanged_analog;
                 channels_analog[0].Page.Device.onStop -= Device_onStop;

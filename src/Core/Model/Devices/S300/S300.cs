@@ -126,10 +126,6 @@ namespace BelriZa.Core.Model.Devices.S300
                                 }
                     }
                     }
-                    catch (ThreadAbortException)
-                    {
-                        throw;
-                    }
                     catch
                     {
                     }
